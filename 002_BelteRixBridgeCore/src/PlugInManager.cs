@@ -1,0 +1,150 @@
+using Newtonsoft.Json.Linq;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Loader;
+
+namespace BelteRix.Bridge.Core
+{
+    /// <summary>
+    /// Holds every IPlugIn found in the service folder. Lookups are linear and return the first
+    /// match, so duplicate job codes or names resolve to whichever plug-in loaded first.
+    /// </summary>
+    public class PlugInManager
+    {
+        private List<IPlugIn> _plugIns;
+
+        /// <summary>
+        /// Must be called before PlugIns or the lookups; until then the list is null and the
+        /// lookups throw. Each call replaces the list.
+        /// </summary>
+        public void Initialise(string serviceCode, bool loadForManager)
+        {
+            // ---- Load PlugIns ----
+            _plugIns = new List<IPlugIn>();
+
+            string applicationFolder = AppContext.BaseDirectory;
+
+            // re-calculate the root folder path if this bridge is a Manager bridge
+            int idx = applicationFolder.LastIndexOf("Manager");
+            // Cuts the path at the last "Manager" so a manager bridge looks in the shared root.
+            // For example "C:\Svc\Manager\" becomes "C:\Svc\", then "C:\Svc\ABC" for service code
+            // "ABC". Any folder whose name contains "Manager" is cut the same way.
+            if (idx > 0)
+            {
+                applicationFolder = applicationFolder.Substring(0, idx);
+                applicationFolder = applicationFolder.TrimEnd(' ');
+            }
+            applicationFolder = applicationFolder.TrimEnd('\\');
+            applicationFolder = applicationFolder + @"\" + serviceCode;
+
+            // Any file with "PlugIn" in its name is tried, not only DLLs; a non-assembly file
+            // makes the load throw and ends the whole scan.
+            string filter = @"*PlugIn*";
+
+            DirectoryInfo objDir = new DirectoryInfo(applicationFolder);
+
+            foreach (FileInfo f in objDir.GetFiles(filter)) // This is an array of dll filenames in the folder specified
+            {                 
+                // Manager mode loads from a byte copy, so the file on disk stays unlocked, and
+                // every call loads a new copy into the default context, even one already loaded.
+                if (loadForManager) 
+                {
+                    // This is the dll
+                    byte[] dllBytes = File.ReadAllBytes(f.FullName);
+
+                    using (var dllStream = new MemoryStream(dllBytes))
+                    {
+                        Assembly assm = AssemblyLoadContext.Default.LoadFromStream(dllStream);
+
+                        Type[] asmTypes = assm.GetTypes();
+
+                        if (asmTypes != null)
+                        {
+                            foreach (Type t in asmTypes.Where(t => t.IsClass && t.GetInterfaces().Contains(typeof(IPlugIn))))
+                            {
+                                Type classType = assm.GetType(t.FullName, false, false);
+
+                                //--- Load the plugin
+                                Type[] types = new Type[0];
+
+                                ConstructorInfo cs = classType.GetConstructor(types);
+
+                                if (cs != null)
+                                {
+                                    IPlugIn p = (IPlugIn)cs.Invoke(null);
+
+                                    if (p != null)
+                                    {
+                                        p.AssemblyName = t.UnderlyingSystemType.Namespace;
+                                        p.ClassName = t.UnderlyingSystemType.Name;
+                                        p.FileName = f.Name;
+
+                                        _plugIns.Add(p);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                else
+                {
+                    //---- Load the job plugins
+
+                    // Returns a list of classes in the plugin dll
+                    List<Type> classes = ObjectFactory.GetPlugInClasses(f.FullName);
+
+                    foreach (Type manType in classes)
+                    {
+                        // Builds "FullName,ModuleNameWithoutExtension" for ObjectFactory.Create.
+                        // For example module "Jobs.PlugIn.dll" gives "Jobs.PlugIn", which
+                        // ResolveType turns back into "Jobs.PlugIn.dll".
+                        IPlugIn plugIn = (IPlugIn)ObjectFactory.Create(manType.FullName + "," + manType.Module.ToString().Substring(0, manType.Module.ToString().LastIndexOf(".")), objDir.FullName);
+
+                        if (plugIn != null)
+                        {
+                            plugIn.AssemblyName = manType.UnderlyingSystemType.Namespace;
+                            plugIn.ClassName = manType.UnderlyingSystemType.Name;
+                            plugIn.FileName = f.Name;
+
+                            _plugIns.Add(plugIn);
+                        }
+                    }
+                }
+            }
+        }
+
+        public List<IPlugIn> PlugIns
+        {
+            get { return _plugIns; }
+        }
+
+        public IPlugIn PlugInByJobCode(string jobCode)
+        {
+            foreach (IPlugIn p in _plugIns)
+            {
+                if (p.JobCode == jobCode)
+                {
+                    return p;
+                }
+            }
+
+            return null;
+        }
+
+        public IPlugIn PlugInByName(string name)
+        {
+            foreach (IPlugIn p in _plugIns)
+            {
+                if (p.Name == name)
+                {
+                    return p;
+                }
+            }
+
+            return null;
+        }
+    }
+}
