@@ -134,7 +134,7 @@ public class InboundJob
         int rc = plugIn.Process(job, _log, _systemLog, _client);
         // The next run time is advanced even when the plug-in reports failure; a MinValue result
         // is logged as no further run.
-        job.SetNextRunDateTime();
+        job.SetNextRunDateTime(false);
         _systemLog.AddInformation(406, LogEvents.EventDescription(406, job.Code));
 
         if (job.NextRunDateTime == DateTime.MinValue)

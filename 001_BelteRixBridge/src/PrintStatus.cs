@@ -15,6 +15,7 @@ public static class PrintStatus
   [Flags]
   public enum PrinterStatus : UInt32
   {
+    None = 0,
     Paused = 0x00000001,
     Error = 0x00000002,
     PendingDeletion = 0x00000004,

@@ -56,7 +56,7 @@ public class PrintToQueue
     try
     {
       Int32 dwWritten = 0;
-      nint hPrinter = new nint(0);
+      nint hPrinter = IntPtr.Zero;
       DOCINFOA di = new DOCINFOA();
       bool success = false; // Assume failure unless you specifically succeed.
       di.pDocName = documentName;
@@ -66,7 +66,7 @@ public class PrintToQueue
       errorCode = 0;
 
       // Open the printer.
-      if (OpenPrinter(printerName.Normalize(), out hPrinter, nint.Zero))
+      if (OpenPrinter(printerName.Normalize(), out hPrinter, IntPtr.Zero))
       {
         // Start a document.
         if (StartDocPrinter(hPrinter, 1, di))

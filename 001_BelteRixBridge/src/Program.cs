@@ -99,7 +99,7 @@ namespace BelteRix.Bridge
                     MaxDataSize = 1024,
                     ProcessingInterval = 0,
                     Held = false,
-                    Direction = JobDirection.BTOC
+                    Direction = JobDirection.Outbound
                 };
 
                 // Without enhanced mode a default print service is built so job polling has a
@@ -139,7 +139,7 @@ namespace BelteRix.Bridge
 
             // Startup logs are sent synchronously so they reach the cloud before the host starts
             // running.
-            testClient.SendSystemLogs(log, forceSynchronous:true);
+            testClient.SendSystemLogs(log, true);
 
             // Start processing
             host.Run();

@@ -19,7 +19,7 @@ internal class SynchroniseJobs
     // To dynamically load assemblies we need the path we executed from
     //
     PlugInManager plugInManager = new PlugInManager();
-    plugInManager.Initialise(Configuration.Settings.DirectoryName);
+    plugInManager.Initialise(string.Empty, false);
 
     List<Job> jobs = new List<Job>();
     foreach (var plugIn in plugInManager.PlugIns)

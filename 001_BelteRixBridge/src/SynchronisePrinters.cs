@@ -22,7 +22,7 @@ namespace BelteRix.Bridge
             {
                 bool thermal = payload.IsThermalPrinter;
                 // The driver name marks SATO printers; these are forced to non-thermal so they
-                // take the SATO codebase rather than Plain.
+                // take the SBPL codebase rather than ZPL.
                 bool isSato = payload.DriverName.ToLower().Contains("sato");
 
                 if (isSato)
@@ -31,17 +31,17 @@ namespace BelteRix.Bridge
                 }
 
                 // Thermal
-                PrinterCodebase codeBase = PrinterCodebase.Whitespace;
+                PrinterCodebase codeBase = PrinterCodebase.PDF;
 
                 // Thermal wins over SATO only when the driver is not SATO, because thermal was
                 // cleared above for SATO drivers.
                 if (thermal)
                 {
-                    codeBase = PrinterCodebase.Plain;
+                    codeBase = PrinterCodebase.ZPL;
                 }
                 else if (isSato)
                 {
-                    codeBase = PrinterCodebase.SATO;
+                    codeBase = PrinterCodebase.SBPL;
                 }
 
                 // Virtual print queues such as PDF, OneNote and Snagit are left out so they are
@@ -188,7 +188,7 @@ namespace BelteRix.Bridge
             client.SynchronisePrinters(printers);
 
             // Then get cloud values for the printers
-            client.GetPrinters(reload:true);
+            client.GetPrinters(true);
 
             // Cloud values replace local ones once synchronised: Enabled, Description and Codebase
             // come from the cloud record matched case-insensitively by ID.

@@ -149,9 +149,9 @@ namespace BelteRix.Bridge
 
             string releaseNotes = "";
 
-            // releaseNotes is filled through the ref argument even when no upgrade is offered, and
+            // releaseNotes is filled through the out argument even when no upgrade is offered, and
             // is logged below when not empty.
-            if (upgradeCheck.IsUpgradeAvailable(ref releaseNotes))
+            if (upgradeCheck.IsUpgradeAvailable(out releaseNotes))
             {
                 _systemLog.AddInformation(LogEvents.SDUpgradeLaunched, LogEvents.EventDescription(LogEvents.SDUpgradeLaunched, masterVersion.ToString()));
                 // The pauses give the log send and the updater launch time before the process

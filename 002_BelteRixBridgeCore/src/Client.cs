@@ -922,7 +922,7 @@ namespace BelteRix.Bridge.Core
 							case HttpStatusCode.Found:
 								return responseContent;
 
-							case HttpStatusCode.TooManyRequests:
+							case (HttpStatusCode)429:
 								return "TooManyRequests";
 						}
 
@@ -986,7 +986,7 @@ namespace BelteRix.Bridge.Core
 							case HttpStatusCode.Found:
 								return responseContent;
 
-							case HttpStatusCode.TooManyRequests:
+							case (HttpStatusCode)429:
 								return "TooManyRequests";
 						}
 

@@ -268,6 +268,30 @@ public class LogEntry
 /// </summary>
 public static class LogEvents
 {
+    public const int ServiceExecutionFailureLoadSettings = 100;
+    public const int ServiceExecutionFailureTestConnection = 101;
+    public const int ServiceExecutionFailureMatchServiceCode = 102;
+    public const int ServiceStarting = 103;
+    public const int ServiceExecuting = 203;
+    public const int ServiceError = 204;
+    public const int ServiceStopping = 205;
+    public const int SDVersionNotMatched = 206;
+    public const int SDUpgradeLaunched = 207;
+    public const int CheckPrintersWithBelteRix = 208;
+    public const int CheckPrinterStatusesWithBelteRix = 209;
+    public const int SDReleaseNotes = 210;
+    public const int SDVersionMatched = 211;
+    public const int PrintZPL = 305;
+    public const int PrintZPLTest = 307;
+    public const int PrintZPLException = 318;
+    public const int PrintZPLCompleted = 319;
+    public const int ProcessSystemJob = 600;
+    public const int ReloadConfiguration = 601;
+    public const int ReloadConfigurationSuccess = 602;
+    public const int ReloadConfigurationFailure = 603;
+    public const int ProcessSystemJobUnknown = 604;
+    public const int ProcessSystemJobException = 605;
+
     #region " Event Descriptions"
     /// <summary>
     /// This method returns an event description.

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
 
 namespace BelteRix.Bridge.Core
 {
@@ -57,7 +56,7 @@ namespace BelteRix.Bridge.Core
 
                     using (var dllStream = new MemoryStream(dllBytes))
                     {
-                        Assembly assm = AssemblyLoadContext.Default.LoadFromStream(dllStream);
+                        Assembly assm = Assembly.Load(dllBytes);
 
                         Type[] asmTypes = assm.GetTypes();
 

@@ -557,4 +557,24 @@ namespace BelteRix.Bridge.Core
         public string? PayloadJson { get; set; }
         public string? Error { get; set; }
     }
+
+    public sealed class BusinessCentralPrinterPayload
+    {
+        public int Version { get; set; }
+        public string? Description { get; set; }
+        public bool Duplex { get; set; }
+        public bool Color { get; set; }
+        public int DefaultCopies { get; set; }
+        public List<BusinessCentralPaperTray> PaperTrays { get; set; } = new();
+    }
+
+    public sealed class BusinessCentralPaperTray
+    {
+        public string? PaperSourceKind { get; set; }
+        public string? PaperKind { get; set; }
+        public string? Units { get; set; }
+        public int? Width { get; set; }
+        public int? Height { get; set; }
+        public bool? Landscape { get; set; }
+    }
 }
