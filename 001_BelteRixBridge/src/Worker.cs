@@ -41,8 +41,8 @@ namespace BelteRix.Bridge
         {
             _client = new Client(Configuration.Settings);
             _systemLog = new LogEntries(logger);
-            _systemJob = new SystemJob(_systemLog, _client);
             _log = new LogEntries(logger);
+            _systemJob = new SystemJob(_log, _client);
             _client.TestConnection();
             _synchronisePrinters = new SynchronisePrinters();
             _synchroniseJobs = new SynchroniseJobs();
