@@ -64,7 +64,7 @@ namespace BelteRix.Bridge.Core
         {
             // The trailing separator is trimmed first, because otherwise GetParent would return
             // the current folder itself.
-            return Directory.GetParent(AppContext.BaseDirectory.TrimEnd('\\')).FullName;
+            return Directory.GetParent(AppContext.BaseDirectory.TrimEnd('\\', '/')).FullName;
         }
 
         public Version MasterVersion()
