@@ -236,6 +236,10 @@ public sealed class Server : IDisposable
             entry["result"] = log["result"];
             entry["resultIsBase64"] = log["isBase64"];
         }
+        foreach (JObject line in (log["logEntries"] ?? log["companyLogEntries"])?.OfType<JObject>() ?? Enumerable.Empty<JObject>())
+            Trace?.Invoke($"  [{line["eventID"]}] {line["level"]}: {((bool?)line["isBase64"] == true ? Encoding.UTF8.GetString(Convert.FromBase64String((string)line["message"])) : line["message"])}");
+        if (entry != null)
+            Trace?.Invoke($"  queue entry {id}: {entry["status"]}");
         return (201, log);
     }
 
