@@ -147,9 +147,9 @@ public class PrintToQueue
     try
     {
       nint pBytes;
-      // The length covers every character at the widest multibyte size plus the terminator; for 10
-      // characters and a size of 2 this is 22 bytes.
-      Int32 nLength = (data.Length + 1) * Marshal.SystemMaxDBCSCharSize;
+      // The length is the byte count of the converted string, so exactly the data goes to the
+      // printer, without the terminator or anything past it.
+      Int32 nLength = System.Text.Encoding.Default.GetByteCount(data);
       // The string is converted to the system ANSI code page, so characters outside it do not pass
       // through unchanged.
       pBytes = Marshal.StringToCoTaskMemAnsi(data);
