@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using BelteRix.Bridge.Core;
 
 namespace BelteRix.Bridge.Upgrader
@@ -18,11 +17,18 @@ namespace BelteRix.Bridge.Upgrader
             string servicePath = args[0].Trim('"');
             string serviceName = new Security().LoadSecureSettings(servicePath).ServiceName;
 
-            // The service ends itself a few seconds after launching this program.
-            for (int i = 0; i < 60 && Process.GetProcessesByName("BelteRix Bridge").Length > 0; i++)
+            // The service ends itself a few seconds after launching this program; one that is still
+            // running after that is stopped.
+            for (int i = 0; i < 30 && IsRunning(serviceName); i++)
                 Thread.Sleep(1000);
+            WindowsServiceHelper.RunScCommand($"stop \"{serviceName}\"", out _);
 
             return Upgrade(AppContext.BaseDirectory, servicePath, serviceName) ? 0 : 1;
+        }
+
+        private static bool IsRunning(string serviceName)
+        {
+            return WindowsServiceHelper.RunScCommand($"query \"{serviceName}\"", out string state) == 0 && state.Contains("RUNNING");
         }
 
         public static bool Upgrade(string installPath, string servicePath, string serviceName)
