@@ -250,10 +250,10 @@ namespace RalneRo
             mnuService.Enabled = false;
 
             // The service group is editable only for a service that is not installed, whose last
-            // status is Warning or Success, and whose settings report enhanced mode.
+            // status is Connected or Configured, and whose settings report enhanced mode.
             if (!_mainService.ServiceIsInstalled &
-                (_mainService.Status.Code == ResultCode.Warning ||
-                 _mainService.Status.Code == ResultCode.Success))
+                (_mainService.Status.Code == ResultCode.Connected ||
+                 _mainService.Status.Code == ResultCode.Configured))
             {
                 if (_mainService.ProposedSettings.EnhancedMode)
                 {
@@ -366,15 +366,15 @@ namespace RalneRo
                     // Setting dtaCredential.SelectedIndex runs DtaCredential_SelectedIndexChanged,
                     // which clears and disables the domain box. The fields are filled after it for
                     // that reason.
-                    dtaCredential.SelectedIndex = 0;
+                    dtaCredential.SelectedIndex = 1;
                     dtaUserID.Text = _mainService.CurrentSettings.Username;
                     dtaPassword.Text = _mainService.CurrentSettings.Password;
                     dtaDomain.Text = string.Empty;
                     dtaDomain.Enabled = false;
                     break;
 
-                case CredentialType.None:
-                    dtaCredential.SelectedIndex = 1;
+                case CredentialType.OAuth2:
+                    dtaCredential.SelectedIndex = 0;
                     dtaUserID.Text = _mainService.CurrentSettings.Username;
                     dtaPassword.Text = _mainService.CurrentSettings.Password;
                     dtaDomain.Text = string.Empty;
@@ -432,7 +432,7 @@ namespace RalneRo
             // or the proposed settings and the test use stale values.
             SetServiceStatus();
             // SetServiceStatus leaves the Printers, Jobs and service sub-menus as they were unless
-            // the status is Success. SetMenusForServiceSelection recomputes them afterwards from
+            // the status is Configured. SetMenusForServiceSelection recomputes them afterwards from
             // the final panel and menu state.
             SetMenusForServiceSelection(true, false, false);
         }
@@ -465,8 +465,8 @@ namespace RalneRo
                     dirty |= (_mainService.CurrentSettings.Password != dtaPassword.Text);
                     break;
 
-                case CredentialType.None:
-                    dirty |= _mainService.CurrentSettings.CredentialType != CredentialType.None;
+                case CredentialType.OAuth2:
+                    dirty |= _mainService.CurrentSettings.CredentialType != CredentialType.OAuth2;
                     dirty |= (_mainService.CurrentSettings.Username != dtaUserID.Text);
                     dirty |= (_mainService.CurrentSettings.Password != dtaPassword.Text);
                     break;
@@ -704,20 +704,20 @@ namespace RalneRo
             _mainService.ProposedSettings.Environment = dtaEnvironment.Text;
             _mainService.ProposedSettings.TrustAllCertificates = dtaTrustAllCerts.Checked;
 
-            // The combo index maps to CredentialType as 0 Basic, 1 None, 2 Windows. SelectService,
+            // The combo index maps to CredentialType as 0 OAuth2, 1 Basic, 2 Windows. SelectService,
             // DtaCredential_SelectedIndexChanged and this switch must keep the same order. Only
             // Windows keeps a domain.
             switch (dtaCredential.SelectedIndex)
             {
                 case 0:
-                    _mainService.ProposedSettings.CredentialType = CredentialType.Basic;
+                    _mainService.ProposedSettings.CredentialType = CredentialType.OAuth2;
                     _mainService.ProposedSettings.Username = dtaUserID.Text;
                     _mainService.ProposedSettings.Password = dtaPassword.Text;
                     _mainService.ProposedSettings.Domain = string.Empty;
                     break;
 
                 case 1:
-                    _mainService.ProposedSettings.CredentialType = CredentialType.None;
+                    _mainService.ProposedSettings.CredentialType = CredentialType.Basic;
                     _mainService.ProposedSettings.Username = dtaUserID.Text;
                     _mainService.ProposedSettings.Password = dtaPassword.Text;
                     _mainService.ProposedSettings.Domain = string.Empty;
@@ -1026,9 +1026,9 @@ namespace RalneRo
             }
             else
             {
-                // A Warning still unlocks the service group when enhanced mode is on. The user
+                // A Connected status still unlocks the service group when enhanced mode is on. The user
                 // gets a warning dialog instead of an error.
-                if (_mainService.Status.Code == ResultCode.Warning &&
+                if (_mainService.Status.Code == ResultCode.Connected &&
                     _mainService.ProposedSettings.EnhancedMode)
                 {
                     grpService.Enabled = true;
@@ -1040,7 +1040,7 @@ namespace RalneRo
 
                 if (showResult)
                 {
-                    if (_mainService.Status.Code == ResultCode.Warning &&
+                    if (_mainService.Status.Code == ResultCode.Connected &&
                         _mainService.ProposedSettings.EnhancedMode)
                     {
                         ShowMessageDialog(false, true, "Configuration Test Failed", "The configuration test has failed.\n\n" + _mainService.Status.Message);
@@ -1131,7 +1131,7 @@ namespace RalneRo
 
                 if (!_backgroundResult)
                 {
-                    // On a failed fetch the status is forced to Failed and the current items are
+                    // On a failed fetch the status is forced to ConnectionFailure and the current items are
                     // left as they were.
                     SetServiceStatus(true, false);
                     return;
@@ -1222,21 +1222,21 @@ namespace RalneRo
         }
 
         /// <summary>
-        /// Any code that is not Error, Warning or Success is shown as an error.
+        /// Any code that is not ConfigurationFailure, Connected or Configured is shown as an error.
         /// </summary>
         protected void PicStatusHelp_Click(object sender, EventArgs e)
         {
             switch (_mainService.Status.Code)
             {
-                case ResultCode.Error:
+                case ResultCode.ConfigurationFailure:
                     ShowMessageDialog(true, false, "Status Information", _mainService.Status.Message);
                     break;
 
-                case ResultCode.Warning:
+                case ResultCode.Connected:
                     ShowMessageDialog(false, true, "Status Information", _mainService.Status.Message);
                     break;
 
-                case ResultCode.Success:
+                case ResultCode.Configured:
                     ShowMessageDialog(false, false, "Status Information", _mainService.Status.Message);
                     break;
 
@@ -1281,7 +1281,7 @@ namespace RalneRo
         }
 
         /// <summary>
-        /// forceFailure marks the status Failed without testing and keeps the lists. alreadyTested
+        /// forceFailure marks the status ConnectionFailure without testing and keeps the lists. alreadyTested
         /// skips the test when the caller has just run one.
         /// </summary>
         private void SetServiceStatus(bool forceFailure, bool alreadyTested)
@@ -1293,7 +1293,7 @@ namespace RalneRo
 
             if (forceFailure)
             {
-                _mainService.Status.Set(ResultCode.Failed, false);
+                _mainService.Status.Set(ResultCode.ConnectionFailure, false);
                 lblServiceStatus.Text = _mainService.Status.ResultText;
                 lblServiceStatus.ForeColor = _mainService.Status.ResultColor;
                 lblServiceStatus.Visible = _mainService.Status.ResultVisible;
@@ -1325,12 +1325,12 @@ namespace RalneRo
             lblServiceStatus.Visible = _mainService.Status.ResultVisible;
             picStatusHelp.Visible = _mainService.Status.Message != String.Empty;
 
-            // Lists are rebuilt for Success, Warning and Error but not for Failed. Selection is
-            // restored from the proposed IDs. If an ID is missing from the new list, the blank
-            // entry stays selected.
-            if (_mainService.Status.Code == ResultCode.Success ||
-                _mainService.Status.Code == ResultCode.Warning ||
-                _mainService.Status.Code == ResultCode.Error)
+            // Lists are rebuilt for Configured, Connected and ConfigurationFailure but not for
+            // ConnectionFailure. Selection is restored from the proposed IDs. If an ID is missing
+            // from the new list, the blank entry stays selected.
+            if (_mainService.Status.Code == ResultCode.Configured ||
+                _mainService.Status.Code == ResultCode.Connected ||
+                _mainService.Status.Code == ResultCode.ConfigurationFailure)
             {
                 _skipCompanyTrigger = true;
                 dtaCompany.Items.Clear();
@@ -1378,8 +1378,8 @@ namespace RalneRo
 
         /// <summary>
         /// Printers and Jobs are off whenever Edit is off, which covers edit mode and the reset
-        /// state. On a successful status, exactly one of them is enabled: Printers when the queue
-        /// type is Printers or enhanced mode is off, otherwise Jobs. In any other case the current
+        /// state. On a Configured status, exactly one of them is enabled: Printers when the queue
+        /// type is Print or enhanced mode is off, otherwise Jobs. In any other case the current
         /// state is kept.
         /// </summary>
         private void SetPrinterAndJobsMenus()
@@ -1392,9 +1392,9 @@ namespace RalneRo
             }
 
             if (pnlService.Visible &&
-                _mainService.Status.Code == ResultCode.Success)
+                _mainService.Status.Code == ResultCode.Configured)
             {
-                if (_mainService.ProposedSettings.QueueType == QueueType.Printers ||
+                if (_mainService.ProposedSettings.QueueType == QueueType.Print ||
                     !_mainService.ProposedSettings.EnhancedMode)
                 {
                     mnuPrinters.Enabled = true;
@@ -1411,7 +1411,7 @@ namespace RalneRo
         /// <summary>
         /// Only the action valid for the installed and running state is enabled. Running enables
         /// Stop only. Installed but stopped enables Start and Uninstall. Not installed enables
-        /// Install. Without a Success status the items keep their current state.
+        /// Install. Without a Configured status the items keep their current state.
         /// </summary>
         private void SetServiceSubMenus()
         {
@@ -1425,7 +1425,7 @@ namespace RalneRo
             }
 
             if (pnlService.Visible &&
-                _mainService.Status.Code == ResultCode.Success)
+                _mainService.Status.Code == ResultCode.Configured)
             {
                 if (_mainService.ServiceIsInstalled && _mainService.ServiceIsRunning)
                 {

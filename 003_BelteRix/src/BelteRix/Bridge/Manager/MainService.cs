@@ -405,17 +405,17 @@ namespace BelteRix.Bridge.Manager
                 foreach (PrinterPayloadResult printerJson in System.Text.Json.JsonSerializer.Deserialize<List<PrinterPayloadResult>>(System.IO.File.ReadAllText(jsonPath)))
                 {
                     bool isThermalPrinter = printerJson.IsThermalPrinter;
-                    // A driver whose name contains "sato" is always treated as Sato, even when the
+                    // A driver whose name contains "sato" is always treated as SBPL (Sato), even when the
                     // payload marks it as thermal. Other thermal printers are treated as ZPL, and
-                    // everything else as Windows.
+                    // everything else as PDF.
                     bool isSatoPrinter = printerJson.DriverName.ToLower().Contains("sato");
                     if (isSatoPrinter)
                         isThermalPrinter = false;
-                    var printerCodebase = PrinterCodebase.Windows;
+                    var printerCodebase = PrinterCodebase.PDF;
                     if (isThermalPrinter)
                         printerCodebase = PrinterCodebase.ZPL;
                     else if (isSatoPrinter)
-                        printerCodebase = PrinterCodebase.Sato;
+                        printerCodebase = PrinterCodebase.SBPL;
                     // Virtual printers such as PDF, OneNote and Snagit are left out of the list.
                     if (!(printerJson.PrinterName.ToLower().Contains("microsoft print to pdf") | printerJson.PrinterName.ToLower().Contains("onenote") | printerJson.PrinterName.ToLower().Contains("snagit")))
                     {
@@ -632,7 +632,7 @@ namespace BelteRix.Bridge.Manager
                 _serviceCodeList.AddRange(client.Services);
                 _printers.AddRange(client.Printers);
                 _jobs.AddRange(client.Jobs);
-                return Status.Set(ResultCode.Generic_Exception, false);
+                return Status.Set(ResultCode.Exception, false);
             }
         }
         protected void CopyDirectory(string sourceDir, string destinationDir, bool recursive)
@@ -684,14 +684,14 @@ namespace BelteRix.Bridge.Manager
         {
             if (ProposedSettings == null)
             {
-                return Status.Set(ResultCode.Success, false);
+                return Status.Set(ResultCode.Configured, false);
             }
             // On-premise needs only a server address, while cloud needs both a tenant and an
-            // environment. When neither condition holds, Status is set to Warning and the result
+            // environment. When neither condition holds, Status is set to NotConfigured and the result
             // is false.
             return ((IsOnPremise() & (ProposedSettings.Server != null & ProposedSettings.Server != string.Empty)) |
                 (!IsOnPremise() & (ProposedSettings.TenantID != null & ProposedSettings.TenantID != string.Empty) & (ProposedSettings.Environment != null & ProposedSettings.Environment != string.Empty)) ||
-                Status.Set(ResultCode.Warning, false));
+                Status.Set(ResultCode.NotConfigured, false));
         }
         public bool LoadServiceCodeList()
         {
