@@ -4,7 +4,7 @@ using Newtonsoft.Json;
 namespace BelteRix.Bridge.SamplePlugIn;
 
 /// <summary>
-/// Inbound job FILE.IN: each file in the "inbox" folder beside this plug-in becomes a queue entry
+/// Inbound job FILE.IN: each file in the "inbox" folder of the service becomes a queue entry
 /// for the FILE.OUT job, and the file moves to "inbox/done".
 /// </summary>
 public class FileInbound : IPlugIn
@@ -19,7 +19,7 @@ public class FileInbound : IPlugIn
     /// <summary>Returns the number of queue entries created, or -1 on failure.</summary>
     public int Process(Job job, LogEntries log, LogEntries systemLog, Client client)
     {
-        string inbox = Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), "inbox");
+        string inbox = Path.Combine(AppContext.BaseDirectory, "inbox");
         Directory.CreateDirectory(Path.Combine(inbox, "done"));
 
         // The outbound job, and so its service, is the one Business Central holds for FILE.OUT.
@@ -58,7 +58,7 @@ public class FileInbound : IPlugIn
 }
 
 /// <summary>
-/// Outbound job FILE.OUT: writes a queue entry's data to the "outbox" folder beside this plug-in,
+/// Outbound job FILE.OUT: writes a queue entry's data to the "outbox" folder of the service,
 /// under the entry's file name.
 /// </summary>
 public class FileOutbound : IPlugIn
@@ -72,7 +72,7 @@ public class FileOutbound : IPlugIn
 
     public bool Process(Job job, Queue queueEntry, LogEntries log, LogEntries systemLog, Client client)
     {
-        string outbox = Path.Combine(Path.GetDirectoryName(GetType().Assembly.Location), "outbox");
+        string outbox = Path.Combine(AppContext.BaseDirectory, "outbox");
         Directory.CreateDirectory(outbox);
 
         byte[] data = queueEntry.DataIsBase64 ? Convert.FromBase64String(queueEntry.Data) : System.Text.Encoding.UTF8.GetBytes(queueEntry.Data);
