@@ -126,11 +126,12 @@ namespace BelteRix.Bridge.Manager
                         s.DirectoryName = serviceDir.Name;
                         save = true;
                     }
+                    // ServiceName and LogName build names from the proposed settings, so s stands
+                    // in for them while its blank names are filled.
+                    Settings selected = _proposedSettings;
+                    _proposedSettings = s;
                     if (s.ServiceName == null || s.ServiceName.Length == 0)
                     {
-                        // ServiceName and LogName build names from the proposed settings, not from
-                        // s. A blank name is therefore filled from whichever instance is currently
-                        // selected, which may be none.
                         s.ServiceName = ServiceName();
                         save = true;
                     }
@@ -139,6 +140,7 @@ namespace BelteRix.Bridge.Manager
                         s.LogName = LogName();
                         save = true;
                     }
+                    _proposedSettings = selected;
                     // The file is rewritten only when at least one blank field was filled in, so
                     // instances that are already complete are left untouched on disk.
                     if (save)
