@@ -460,19 +460,19 @@ namespace RalneRo
             switch (_mainService.CurrentSettings.CredentialType)
             {
                 case CredentialType.Basic:
-                    dirty |= _mainService.CurrentSettings.CredentialType != CredentialType.Basic;
+                    dirty |= dtaCredential.SelectedIndex != 1;
                     dirty |= (_mainService.CurrentSettings.Username != dtaUserID.Text);
                     dirty |= (_mainService.CurrentSettings.Password != dtaPassword.Text);
                     break;
 
                 case CredentialType.OAuth2:
-                    dirty |= _mainService.CurrentSettings.CredentialType != CredentialType.OAuth2;
+                    dirty |= dtaCredential.SelectedIndex != 0;
                     dirty |= (_mainService.CurrentSettings.Username != dtaUserID.Text);
                     dirty |= (_mainService.CurrentSettings.Password != dtaPassword.Text);
                     break;
 
                 case CredentialType.Windows:
-                    dirty |= _mainService.CurrentSettings.CredentialType != CredentialType.Windows;
+                    dirty |= dtaCredential.SelectedIndex != 2;
                     dirty |= (_mainService.CurrentSettings.Username != dtaUserID.Text);
                     dirty |= (_mainService.CurrentSettings.Password != dtaPassword.Text);
                     dirty |= (_mainService.CurrentSettings.Domain != dtaDomain.Text);
