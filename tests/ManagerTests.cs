@@ -62,6 +62,9 @@ public class ManagerTests : IDisposable
         Assert.Equal(1, credential.SelectedIndex);
 
         Assert.False((bool)isDirty.Invoke(main, new object[] { true }));
+        credential.SelectedIndex = 0;
+        Assert.True((bool)isDirty.Invoke(main, new object[] { true }));
+        credential.SelectedIndex = 1;
         Field<RadTextBox>(main, "dtaUserID").Text = "SOMEONE";
         Assert.True((bool)isDirty.Invoke(main, new object[] { true }));
     }
@@ -80,9 +83,12 @@ public class ManagerTests : IDisposable
         Assert.False(File.Exists(Path.Combine(folder, "defaultsecuresettings.json")));
         Assert.False(manager.ValidateNewServiceName("mgrnew"));
 
+        string named = ServiceFolder("MGRNAMED", "JOBIN");
         manager.LoadServices();
         Settings listed = manager.SettingsList[folder];
         Assert.Equal(("MGRNEW", folder), (listed.DirectoryName, listed.FullPath));
+        // Blank names are filled from each folder's own settings by the naming rule.
+        Assert.Equal("BelteRixBridge$enhanced-CRONUS Enhanced Ltd.-JOBIN", manager.SettingsList[named].ServiceName);
     }
 
     [Fact]
