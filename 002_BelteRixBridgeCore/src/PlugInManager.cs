@@ -54,7 +54,6 @@ namespace BelteRix.Bridge.Core
                     // This is the dll
                     byte[] dllBytes = File.ReadAllBytes(f.FullName);
 
-                    using (var dllStream = new MemoryStream(dllBytes))
                     {
                         Assembly assm = Assembly.Load(dllBytes);
 
