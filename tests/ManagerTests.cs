@@ -184,7 +184,11 @@ public class ManagerTests : IDisposable
         Assert.False(manager.StartService(out exitCode, out error));
         Assert.Contains("1056", error);
 
+        // The stop reaches the Bridge's own stop path, which reports it.
+        int Stops() => _fixture.LogEntries(BusinessCentralFixture.Enhanced).Count(e => (int)e["eventID"] == 205);
+        int stops = Stops();
         Assert.True(manager.StopService(out exitCode, out error), error);
+        Assert.Equal(stops + 1, Stops());
         Assert.True(manager.UninstallService(out exitCode, out error), error);
         manager.GetWindowsServiceStatus();
         Assert.False(manager.ServiceIsInstalled);

@@ -1,8 +1,11 @@
 // Stand-in for Windows' sc.exe (the Service Control Manager's command line), as run by
 // WindowsServiceHelper: create, description, start, stop, delete and query, with sc's output and
 // error numbers. Services are kept in the state folder of ServiceStore; "start" runs the
-// service's exe under Mono, detached, and "stop" ends that process. Exit code: 0 on success,
-// 1 on failure (the error number is in the message).
+// service's exe under Mono on a pseudo-terminal of util-linux "script", detached, and records the
+// mono process; "stop" waits for the host to log that it started, then sends the mono process
+// SIGINT, which Mono raises as Console.CancelKeyPress only on a terminal, so the host runs the
+// service's own stop path; it ends the process by force only when it has not stopped in 20
+// seconds. Exit code: 0 on success, 1 on failure (the error number is in the message).
 
 using System.Diagnostics;
 using System.Runtime.InteropServices;
@@ -59,7 +62,10 @@ internal static class Program
                 var exe = ServiceStore.ExePath(service["binPath"]);
                 if (!File.Exists(exe))
                     return Fail("StartService", 2, "The system cannot find the file specified.");
+                service["logStart"] = File.Exists(LogOf(name)) ? new FileInfo(LogOf(name)).Length.ToString() : "0";
                 pid = Launch(exe, LogOf(name));
+                if (pid == 0)
+                    return Fail("StartService", 1053, "The service did not respond to the start or control request in a timely fashion.");
                 service["pid"] = pid.ToString();
                 ServiceStore.Write(service);
                 PrintStatus(service, pid);
@@ -67,11 +73,15 @@ internal static class Program
             case "stop":
                 if (pid == 0)
                     return Fail("ControlService", 1062, "The service has not been started.");
-                kill(pid, 15);
-                if (!WaitForExit(service, 20000))
+                // The Service Control Manager takes a stop once the service reports running: here,
+                // once the host has logged that it started (an interrupt during its start ends it
+                // before the service has run).
+                WaitFor(() => Started(service) || ServiceStore.RunningPid(service) == 0, 20000);
+                kill(pid, 2);
+                if (!WaitFor(() => ServiceStore.RunningPid(service) == 0, 20000))
                 {
                     kill(pid, 9);
-                    WaitForExit(service, 5000);
+                    WaitFor(() => ServiceStore.RunningPid(service) == 0, 5000);
                 }
                 service.Remove("pid");
                 ServiceStore.Write(service);
@@ -115,20 +125,26 @@ internal static class Program
             Console.WriteLine($"        PID                : {pid}");
     }
 
-    // Runs "mono <exe>" in the exe's folder with this process's environment, in a session of its
-    // own, its output appended to the log; returns its process id at once.
+    // Runs "mono <exe>" in the exe's folder with this process's environment, under "script" in a
+    // session of its own, its output appended to the log; returns the id of the mono process, which
+    // the shell that becomes it writes beside the log (0 when none came within five seconds).
+    // SIGHUP is ignored, so a program the service starts (the upgrader) outlives its terminal.
     private static int Launch(string exe, string log)
     {
+        var pidFile = Path.ChangeExtension(log, "pid");
+        File.Delete(pidFile);
+        var command = "trap \"\" HUP; echo $$ >" + Quote(pidFile) + "; exec mono " + Quote(exe);
         var psi = new ProcessStartInfo("/bin/sh",
-            "-c 'setsid mono \"$0\" </dev/null >>\"$1\" 2>&1 & echo $!' " + Quote(exe) + " " + Quote(log))
+            "-c 'setsid script -qfec \"$0\" /dev/null </dev/null >>\"$1\" 2>&1 &' " + Quote(command) + " " + Quote(log))
         {
             WorkingDirectory = Path.GetDirectoryName(exe),
             UseShellExecute = false,
-            RedirectStandardOutput = true,
         };
-        using var shell = Process.Start(psi);
-        var pid = int.Parse(shell.StandardOutput.ReadToEnd().Trim());
-        shell.WaitForExit();
+        using (var shell = Process.Start(psi))
+            shell.WaitForExit();
+        WaitFor(() => File.Exists(pidFile) && File.ReadAllText(pidFile).EndsWith("\n"), 5000);
+        var pid = File.Exists(pidFile) && int.TryParse(File.ReadAllText(pidFile).Trim(), out var id) ? id : 0;
+        File.Delete(pidFile);
         return pid;
     }
 
@@ -137,14 +153,22 @@ internal static class Program
 
     private static string Quote(string value) => "'" + value.Replace("'", "'\\''") + "'";
 
-    private static bool WaitForExit(Dictionary<string, string> service, int milliseconds)
+    private static bool WaitFor(Func<bool> condition, int milliseconds)
     {
         for (var waited = 0; waited < milliseconds; waited += 100)
         {
-            if (ServiceStore.RunningPid(service) == 0)
+            if (condition())
                 return true;
             Thread.Sleep(100);
         }
-        return ServiceStore.RunningPid(service) == 0;
+        return condition();
+    }
+
+    // Whether the host's "Application started." line is in the log since this start.
+    private static bool Started(Dictionary<string, string> service)
+    {
+        using var log = new FileStream(LogOf(service["name"]), FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+        log.Seek(long.Parse(service["logStart"]), SeekOrigin.Begin);
+        return new StreamReader(log).ReadToEnd().Contains("Application started.");
     }
 }
