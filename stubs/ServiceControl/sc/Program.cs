@@ -62,8 +62,9 @@ internal static class Program
                 var exe = ServiceStore.ExePath(service["binPath"]);
                 if (!File.Exists(exe))
                     return Fail("StartService", 2, "The system cannot find the file specified.");
-                service["logStart"] = File.Exists(LogOf(name)) ? new FileInfo(LogOf(name)).Length.ToString() : "0";
-                pid = Launch(exe, LogOf(name));
+                var log = LogOf(name);
+                service["logStart"] = File.Exists(log) ? new FileInfo(log).Length.ToString() : "0";
+                pid = Launch(exe, log);
                 if (pid == 0)
                     return Fail("StartService", 1053, "The service did not respond to the start or control request in a timely fashion.");
                 service["pid"] = pid.ToString();
@@ -76,12 +77,13 @@ internal static class Program
                 // The Service Control Manager takes a stop once the service reports running: here,
                 // once the host has logged that it started (an interrupt during its start ends it
                 // before the service has run).
-                WaitFor(() => Started(service) || ServiceStore.RunningPid(service) == 0, 20000);
+                bool Ended() => ServiceStore.RunningPid(service) == 0;
+                WaitFor(() => Started(service) || Ended(), 20000);
                 kill(pid, 2);
-                if (!WaitFor(() => ServiceStore.RunningPid(service) == 0, 20000))
+                if (!WaitFor(Ended, 20000))
                 {
                     kill(pid, 9);
-                    WaitFor(() => ServiceStore.RunningPid(service) == 0, 5000);
+                    WaitFor(Ended, 5000);
                 }
                 service.Remove("pid");
                 ServiceStore.Write(service);
