@@ -63,6 +63,12 @@ public class JobTests
         Assert.Contains(_fixture.BC.Queue(BusinessCentralFixture.Enhanced).OfType<JObject>(), e => (string)e["filename"] == "order.txt" && (string)e["code"] == "FILE.OUT" && (string)e["service"] == "JOBOUT");
         Assert.InRange(job.NextRunDateTime, DateTime.Now.AddSeconds(25), DateTime.Now.AddSeconds(30));
         Assert.Equal(new[] { 400, 403, 406, 408 }, _systemLog.Logs().Select(e => e.EventId));
+
+        // A next run time of MinValue means no further run.
+        job.NextRunDateTime = DateTime.MinValue;
+        File.WriteAllText(Path.Combine(_inbox, "order2.txt"), "order 2");
+        inbound.Process();
+        Assert.True(File.Exists(Path.Combine(_inbox, "order2.txt")));
         Directory.Delete(_inbox, true);
     }
 

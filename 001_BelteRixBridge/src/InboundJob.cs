@@ -91,18 +91,19 @@ public class InboundJob
     foreach (var job in Configuration.Service.Jobs)
     {
       // A held service skips every job, and a job is due only once its next run time is strictly
-      // in the past.
-      if (!Configuration.Service.Held && job.NextRunDateTime < DateTime.Now)
+      // in the past; MinValue means no further run.
+      if (!Configuration.Service.Held && job.NextRunDateTime != DateTime.MinValue && job.NextRunDateTime < DateTime.Now)
       {
         _systemLog.AddDebug(403, LogEvents.EventDescription(403, job.Code));
 
+        int logged = _log.Logs().Count();
         int rc = Process(job);
 
         if (rc > 0)
         {
-          // The success entry is written only when the user log is still empty, so it never adds
-          // to entries the plug-in already logged.
-          if (_log.Logs().Count() == 0)
+          // The success entry is written only when this job's plug-in logged nothing, so it never
+          // adds to entries the plug-in already logged.
+          if (_log.Logs().Count() == logged)
           {
             _log.AddInformation(404, LogEvents.EventDescription(404, job.Code));
           }

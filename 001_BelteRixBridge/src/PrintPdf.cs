@@ -54,9 +54,15 @@ public class PrintPdf
       printJob.Succeeded += new PrintJobEventHandler(PrintJobSucceeded);
       printJob.Failed += new PrintJobFailedEventHandler(PrintJobFailed);
 
-      // Print job.
-      printJob.Print();
-      printJob.Dispose();
+      // Print job; it is disposed even when the print throws.
+      try
+      {
+        printJob.Print();
+      }
+      finally
+      {
+        printJob.Dispose();
+      }
       // True means the job was handed over; failures raised through the Failed event are logged
       // but do not change this result.
       return true;

@@ -115,7 +115,7 @@ public class PrintToQueue
     try
     {
       // Open the file.
-      using FileStream fs = new(fileName, FileMode.Open);
+      using FileStream fs = new(fileName, FileMode.Open, FileAccess.Read);
 
       // Create a BinaryReader on the file.
       using BinaryReader br = new(fs);

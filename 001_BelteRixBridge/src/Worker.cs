@@ -202,8 +202,8 @@ namespace BelteRix.Bridge
                             // therefore still waits 15 minutes before the next attempt.
                             _checkPrinters = DateTime.Now.AddMinutes(15);
                             _synchronisePrinters.Execute(_client).Wait();
-                            // Synced printers are appended to the service's printer list on every
-                            // sync.
+                            // Synced printers replace the service's printer list on every sync.
+                            Configuration.Service.Printers.Clear();
                             Configuration.Service.Printers.AddRange(_client.Printers);
 
                         }
@@ -302,9 +302,10 @@ namespace BelteRix.Bridge
                 }
                 catch (Exception ex)
                 {
-                    // Any other exception is logged and the loop carries on, so one failing pass
-                    // does not stop the service.
+                    // Any other exception is logged and sent, and the loop carries on, so one
+                    // failing pass does not stop the service.
                     _systemLog.AddError(LogEvents.ServiceError, LogEvents.EventDescription(LogEvents.ServiceError, ex.ToString()));
+                    _client.SendSystemLogs(_systemLog, true);
                 }
             }
 
