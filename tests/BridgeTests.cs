@@ -45,6 +45,32 @@ public class BridgeTests(BusinessCentralFixture fixture)
     }
 
     [Fact]
+    public void TestConnection_EnhancedWithoutACompany_AsksForOneAndLeavesNoneSelected()
+    {
+        Settings settings = fixture.SettingsFor(BusinessCentralFixture.Enhanced, "PRINT");
+        settings.CompanyID = null;
+
+        var client = new Client(settings);
+        Assert.False(client.TestConnection());
+        Assert.Equal(ResultCode.Connected, client.Result.Code);
+        Assert.Contains("no company has been selected", client.Result.Message);
+        Assert.True(string.IsNullOrEmpty(settings.CompanyID));
+    }
+
+    [Fact]
+    public void Synchronise_CutsLongValuesBeforeTheyAreQuoted()
+    {
+        var client = new Client(fixture.SettingsFor(BusinessCentralFixture.Enhanced, "LONG"));
+        string text = new string('x', 300);
+
+        Assert.True(client.SynchronisePrinters(new List<Printer> { new Printer { ID = "LONG-1", ServiceCode = "LONG", Name = "Long", Description = text } }));
+        Assert.True(client.SynchroniseJobs(new List<Job> { new Job { Code = "LONG.JOB", ServiceCode = "LONG", Name = text } }));
+
+        Assert.Equal(text.Substring(0, 250), (string)fixture.BC.Printers(BusinessCentralFixture.Enhanced).Single(p => (string)p["id"] == "LONG-1")["description"]);
+        Assert.Equal(text.Substring(0, 250), (string)fixture.BC.Jobs(BusinessCentralFixture.Enhanced).Single(j => (string)j["code"] == "LONG.JOB")["name"]);
+    }
+
+    [Fact]
     public void GetJobs_TurnsBusinessCentralsScheduleIntoTheJobs()
     {
         var client = new Client(fixture.SettingsFor(BusinessCentralFixture.Enhanced, "JOBIN"));
@@ -67,11 +93,13 @@ public class BridgeTests(BusinessCentralFixture fixture)
         Assert.True(client.TestConnection());
         int entry = fixture.Queue(BusinessCentralFixture.Standard, "Print", "", "TEST_PRINTER", "^XA^XZ");
         var log = new LogEntries(Microsoft.Extensions.Logging.Abstractions.NullLogger.Instance);
+        log.Add(new LogEntry { EventId = 302, Message = "Label \"A\" sent", Type = LogEntryType.Information });
         log.AddError(303, "Printer \"X\" not found");
 
         client.SendJobLogs(log, entry, QueueType.Print, false, true);
 
         Assert.Equal("Error", fixture.BC.QueueStatus(entry));
+        Assert.Contains(fixture.LogEntries(BusinessCentralFixture.Standard), e => (string)e["message"] == "Label \"A\" sent");
         Assert.Equal(Support.ConvertToBase64("Printer \"X\" not found"), (string)fixture.BC.QueueEntry(entry)["result"]);
         Assert.Empty(log.Logs());
     }

@@ -21,6 +21,13 @@ public class CoreRulesTests
 
         var noDays = new Job { RecurringJob = true, NoOfSecondsBetweenRuns = 60 };
         Assert.Equal(DateTime.MaxValue, noDays.SetNextRunDateTime(false));
+
+        // An unset ending time (zero) does not end the day, and today's run waits for the starting time.
+        var today = new Job { RecurringJob = true, NoOfSecondsBetweenRuns = 30 };
+        typeof(Job).GetProperty("RunOn" + DateTime.Now.DayOfWeek + "s").SetValue(today, true);
+        Assert.InRange(today.SetNextRunDateTime(false), DateTime.Now.AddSeconds(29), DateTime.Now.AddSeconds(30));
+        today.StartingTime = new TimeSpan(23, 59, 59);
+        Assert.Equal(DateTime.Today.Add(today.StartingTime), today.SetNextRunDateTime(true));
     }
 
     [Fact]
@@ -91,6 +98,17 @@ public class CoreRulesTests
 
         Configuration.Settings = new Settings { LogDebug = true };
         Assert.Equal(2, log.PrepareLogs().Count);
+    }
+
+    [Fact]
+    public void SqlClient_AMalformedConnectionStringIsLogged_AndTheClientStillDisposes()
+    {
+        var log = new LogEntries(NullLogger.Instance);
+        var sql = new SqlClient("not a connection string", log, "SQL");
+        Assert.False(sql.IsConnected);
+
+        sql.Dispose();
+        Assert.Equal(new[] { 701, 703 }, log.Logs().Select(e => e.EventId));
     }
 
     [Fact]

@@ -88,8 +88,13 @@ public class JobTests
     [Fact]
     public void PlugIns_OnlyPlugInFilesAreScanned_ObjectFactoryResolvesOrReturnsNull()
     {
+        // Symbols beside a plug-in are not loaded as an assembly, nor is an abstract plug-in class created.
+        string symbols = Path.Combine(AppContext.BaseDirectory, "BelteRix.Bridge.SamplePlugIn.pdb");
+        File.WriteAllText(symbols, "not an assembly");
         var manager = new PlugInManager();
         manager.Initialise(string.Empty, false);
+        File.Delete(symbols);
+        Assert.Empty(ObjectFactory.GetPlugInClasses(typeof(AbstractPlugIn).Assembly.Location));
 
         Assert.Equal(new[] { "FILE.IN", "FILE.OUT" }, manager.PlugIns.Select(p => p.JobCode).OrderBy(c => c));
         Assert.All(manager.PlugIns, p => Assert.Equal("BelteRix.Bridge.SamplePlugIn.dll", p.FileName));
@@ -99,4 +104,8 @@ public class JobTests
         Assert.Null(ObjectFactory.Create("BelteRix.Bridge.SamplePlugIn.NoSuchJob,BelteRix.Bridge.SamplePlugIn", folder));
         Assert.Null(ObjectFactory.Create("Other.Job,NoSuchPlugIn", folder));
     }
+}
+
+public abstract class AbstractPlugIn : BelteRix.Bridge.SamplePlugIn.FileOutbound
+{
 }

@@ -1,3 +1,4 @@
+using System.Reflection;
 using BelteRix.Bridge;
 using Microsoft.Extensions.Logging.Abstractions;
 using Newtonsoft.Json.Linq;
@@ -103,5 +104,9 @@ public class PrintingTests
         Assert.Equal("A4", office.Payload.PaperTrays.First().PaperKind);
         Assert.Null(office.Payload.PaperTrays.First().Units);
         Assert.Contains("\"paperTrays\"", office.PayloadJson);
+
+        // The two-letter model keys count only at the start of a word.
+        MethodInfo looksThermal = typeof(PrinterPayloadService).GetMethod("LooksLikeThermalPrinter", BindingFlags.NonPublic | BindingFlags.Static);
+        Assert.False((bool)looksThermal.Invoke(null, new object[] { new WindowsPrinterInfo { PrinterName = "HongKong Office", DriverName = "HP Universal Printing PCL 6" } }));
     }
 }

@@ -564,7 +564,7 @@ namespace BelteRix.Bridge.Core
 							break;
 					}
 
-					string json = "{ \"id\": " + CheckStringLength(JsonConvert.ToString(printer.ID), 250) + ", \"serviceCode\": " + CheckStringLength(JsonConvert.ToString(printer.ServiceCode), 20) + ", \"description\": " + CheckStringLength(JsonConvert.ToString(printer.Description), 250) + ", \"name\": " + CheckStringLength(JsonConvert.ToString(printer.Name), 250) + ", \"codebase\": \"" + codebase + "\", \"payload\": " + CheckStringLength(JsonConvert.ToString(printer.Payload), 2048) + ", \"paperSource\": " + JsonConvert.ToString(printer.PaperSource) + ", \"paperKind\": " + JsonConvert.ToString(printer.PaperKind) + ", \"units\": " + JsonConvert.ToString(printer.Units) + ", \"height\": " + JsonConvert.ToString(printer.Height) + ", \"width\": " + JsonConvert.ToString(printer.Width) + ", \"landscape\": " + JsonConvert.ToString(printer.Landscape) + ", \"online\": " + JsonConvert.ToString(printer.Online) + ", \"status\": " + JsonConvert.ToString(printer.Status) + ", \"defaultPaperSize\": " + CheckStringLength(JsonConvert.ToString(printer.DefaultPaperSize), 50) + " }";
+					string json = "{ \"id\": " + JsonConvert.ToString(CheckStringLength(printer.ID, 250)) + ", \"serviceCode\": " + JsonConvert.ToString(CheckStringLength(printer.ServiceCode, 20)) + ", \"description\": " + JsonConvert.ToString(CheckStringLength(printer.Description, 250)) + ", \"name\": " + JsonConvert.ToString(CheckStringLength(printer.Name, 250)) + ", \"codebase\": \"" + codebase + "\", \"payload\": " + JsonConvert.ToString(CheckStringLength(printer.Payload, 2048)) + ", \"paperSource\": " + JsonConvert.ToString(printer.PaperSource) + ", \"paperKind\": " + JsonConvert.ToString(printer.PaperKind) + ", \"units\": " + JsonConvert.ToString(printer.Units) + ", \"height\": " + JsonConvert.ToString(printer.Height) + ", \"width\": " + JsonConvert.ToString(printer.Width) + ", \"landscape\": " + JsonConvert.ToString(printer.Landscape) + ", \"online\": " + JsonConvert.ToString(printer.Online) + ", \"status\": " + JsonConvert.ToString(printer.Status) + ", \"defaultPaperSize\": " + JsonConvert.ToString(CheckStringLength(printer.DefaultPaperSize, 50)) + " }";
 
 					if (first)
 					{
@@ -589,7 +589,7 @@ namespace BelteRix.Bridge.Core
 				{
 					foreach (Printer.PaperSize paperSize in printer.PaperSizes)
 					{
-						string json = "{ \"id\": " + CheckStringLength(JsonConvert.ToString(paperSize.ID), 250) + ", \"code\" :" + CheckStringLength(JsonConvert.ToString(paperSize.Code), 50) + ", \"name\": " + CheckStringLength(JsonConvert.ToString(paperSize.Name), 250) + ", \"dimensions\": " + CheckStringLength(JsonConvert.ToString(paperSize.Dimensions), 50) + ", \"width\": " + JsonConvert.ToString(paperSize.Width) + ", \"height\": " + JsonConvert.ToString(paperSize.Height) + " }";
+						string json = "{ \"id\": " + JsonConvert.ToString(CheckStringLength(paperSize.ID, 250)) + ", \"code\" :" + JsonConvert.ToString(CheckStringLength(paperSize.Code, 50)) + ", \"name\": " + JsonConvert.ToString(CheckStringLength(paperSize.Name, 250)) + ", \"dimensions\": " + JsonConvert.ToString(CheckStringLength(paperSize.Dimensions, 50)) + ", \"width\": " + JsonConvert.ToString(paperSize.Width) + ", \"height\": " + JsonConvert.ToString(paperSize.Height) + " }";
 
 						if (first)
 						{
@@ -641,7 +641,7 @@ namespace BelteRix.Bridge.Core
 			{
 				foreach (Printer printer in printers)
 				{
-					string json = "{ \"id\": " + CheckStringLength(JsonConvert.ToString(printer.ID), 250) + ", \"serviceCode\": " + CheckStringLength(JsonConvert.ToString(printer.ServiceCode), 20) + ", \"online\": " + JsonConvert.ToString(printer.Online) + ", \"status\": " + JsonConvert.ToString(printer.Status) + " }";
+					string json = "{ \"id\": " + JsonConvert.ToString(CheckStringLength(printer.ID, 250)) + ", \"serviceCode\": " + JsonConvert.ToString(CheckStringLength(printer.ServiceCode, 20)) + ", \"online\": " + JsonConvert.ToString(printer.Online) + ", \"status\": " + JsonConvert.ToString(printer.Status) + " }";
 
 					if (first)
 					{
@@ -705,7 +705,7 @@ namespace BelteRix.Bridge.Core
 							break;
 					}
 
-					string json = "{ \"code\": " + CheckStringLength(JsonConvert.ToString(job.Code), 20) + ", \"serviceCode\": " + CheckStringLength(JsonConvert.ToString(job.ServiceCode), 20) + ", \"direction\": \"" + direction + "\", \"name\": " + CheckStringLength(JsonConvert.ToString(job.Name), 250) + ", \"assemblyName\": " + CheckStringLength(JsonConvert.ToString(job.AssemblyName), 250) + ", \"className\": " + CheckStringLength(JsonConvert.ToString(job.ClassName), 250) + ",\"fileName\": " + CheckStringLength(JsonConvert.ToString(job.FileName), 500) + " }";
+					string json = "{ \"code\": " + JsonConvert.ToString(CheckStringLength(job.Code, 20)) + ", \"serviceCode\": " + JsonConvert.ToString(CheckStringLength(job.ServiceCode, 20)) + ", \"direction\": \"" + direction + "\", \"name\": " + JsonConvert.ToString(CheckStringLength(job.Name, 250)) + ", \"assemblyName\": " + JsonConvert.ToString(CheckStringLength(job.AssemblyName, 250)) + ", \"className\": " + JsonConvert.ToString(CheckStringLength(job.ClassName, 250)) + ",\"fileName\": " + JsonConvert.ToString(CheckStringLength(job.FileName, 500)) + " }";
 
 					if (first)
 					{
@@ -1147,7 +1147,7 @@ namespace BelteRix.Bridge.Core
 
 		void SwitchCompanyID(string companyID)
 		{
-			_holdingCompanyID = _settings.CompanyID;
+			_holdingCompanyID = _settings.CompanyID ?? string.Empty;
 			_settings.CompanyID = companyID;
 		}
 
@@ -1381,7 +1381,7 @@ namespace BelteRix.Bridge.Core
 					jsonData.Append(Support.ConvertToBase64(tempMessage));
 				}
 				else
-					jsonData.Append(StripServiceCodeFromLogMessage(entry.Message));
+					jsonData.Append(JsonEncodedText.Encode(StripServiceCodeFromLogMessage(entry.Message)).ToString());
 
 				jsonData.Append("\" }");
 			}
@@ -1464,7 +1464,7 @@ namespace BelteRix.Bridge.Core
 					jsonData.Append(Support.ConvertToBase64(tempMessage));
 				}
 				else
-					jsonData.Append(StripServiceCodeFromLogMessage(entry.Message));
+					jsonData.Append(JsonEncodedText.Encode(StripServiceCodeFromLogMessage(entry.Message)).ToString());
 
 				jsonData.Append("\" }");
 			}

@@ -181,10 +181,12 @@ public class Job
         // check if we can even run now.
         if (IsNextRunDateValid(nextRunDateTime, true))
         {
-            // found it...
+            // found it... a candidate before the starting time waits for it.
+            if (nextRunDateTime.TimeOfDay < StartingTime)
+                nextRunDateTime = nextRunDateTime.Date.Add(StartingTime);
             NextRunDateTime = nextRunDateTime;
             // Today's slot is accepted only if today is an enabled day and the candidate is still
-            // before EndingTime. StartingTime is not checked on this path.
+            // before EndingTime.
             return NextRunDateTime;
         }
 
@@ -263,7 +265,7 @@ public class Job
         }
 
         // now if we have got to here, let's check the time..
-        if ((considerEndingTime) && (result) && (EndingTime > TimeSpan.MinValue))
+        if ((considerEndingTime) && (result) && (EndingTime > TimeSpan.Zero))
         {
             // check to see if the time is now too late. Yay!
             result = value.TimeOfDay < EndingTime;

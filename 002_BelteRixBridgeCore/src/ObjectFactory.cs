@@ -41,6 +41,7 @@ namespace BelteRix.Bridge.Core
                 foreach (Type t in asmTypes
                     .Where(t =>
                         t.IsClass  //only want classes
+                        && !t.IsAbstract  //that can be created
                         && t.GetInterfaces().Contains(typeof(IPlugIn))) //only if this class implements the specified interface)
                     )
                 {

@@ -39,9 +39,9 @@ namespace BelteRix.Bridge.Core
             applicationFolder = applicationFolder.TrimEnd('\\');
             applicationFolder = applicationFolder + @"\" + serviceCode;
 
-            // Any file with "PlugIn" in its name is tried, not only DLLs; a non-assembly file
-            // makes the load throw and ends the whole scan.
-            string filter = @"*PlugIn*";
+            // Only DLLs with "PlugIn" in their name are tried, so symbols or other files beside
+            // a plug-in are not loaded as assemblies.
+            string filter = @"*PlugIn*.dll";
 
             DirectoryInfo objDir = new DirectoryInfo(applicationFolder);
 
@@ -61,7 +61,7 @@ namespace BelteRix.Bridge.Core
 
                         if (asmTypes != null)
                         {
-                            foreach (Type t in asmTypes.Where(t => t.IsClass && t.GetInterfaces().Contains(typeof(IPlugIn))))
+                            foreach (Type t in asmTypes.Where(t => t.IsClass && !t.IsAbstract && t.GetInterfaces().Contains(typeof(IPlugIn))))
                             {
                                 Type classType = assm.GetType(t.FullName, false, false);
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Printing;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Text.Json;
 
 namespace BelteRix.Bridge.Core
@@ -449,8 +450,8 @@ namespace BelteRix.Bridge.Core
 
         private static bool LooksLikeThermalPrinter(WindowsPrinterInfo printer)
         {
-            // Plain substring matching on upper-case text, so short keys like "ZD" or "GC" also
-            // match inside unrelated names.
+            // Substring matching on upper-case text; the two-letter model keys such as "ZD" or
+            // "GC" match only at the start of a word, not inside unrelated names.
             string text = $"{printer.PrinterName} {printer.DriverName}".ToUpperInvariant();
 
             string[] keywords =
@@ -473,7 +474,7 @@ namespace BelteRix.Bridge.Core
                 "BARCODE"
             };
 
-            return keywords.Any(text.Contains);
+            return keywords.Any(k => k.Length > 2 ? text.Contains(k) : Regex.IsMatch(text, @"\b" + k));
         }
 
         /// <summary>

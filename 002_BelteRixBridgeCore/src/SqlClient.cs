@@ -128,15 +128,15 @@ namespace BelteRix.Bridge.Core
 
         private void CloseConnection()
         {
-            // CloseConnection only closes an open connection; in the else branch it reads
-            // DataSource, which needs a non-null connection.
+            // CloseConnection only closes an open connection; the else branch also runs when the
+            // connection could not even be created.
             if (_connection != null && _connection.State == ConnectionState.Open)
             {
                 _connection.Close();
                 _log.AddDebug(new EventId(702, null), LogEvents.EventDescription(702, _connection.DataSource));
             }
             else
-                _log.AddDebug(new EventId(703, null), LogEvents.EventDescription(703, _connection.DataSource));
+                _log.AddDebug(new EventId(703, null), LogEvents.EventDescription(703, _connection?.DataSource));
         }
 
         /// <summary>

@@ -49,7 +49,8 @@ namespace BelteRix.Bridge.Core
             var psi = new ProcessStartInfo
             {
                 FileName = updaterPath,
-                Arguments = "\"" + CurrentDirectory() + "\"",
+                // A trailing backslash would escape the closing quote.
+                Arguments = "\"" + CurrentDirectory().TrimEnd('\\') + "\"",
                 UseShellExecute = false,
                 CreateNoWindow = true,
                 WindowStyle = ProcessWindowStyle.Hidden,
