@@ -70,6 +70,16 @@ public class ManagerTests : IDisposable
     }
 
     [Fact]
+    public void NoServiceFolderOfThatName_SelectFails_AndTheConnectionCannotBeChecked()
+    {
+        var manager = new MainService();
+
+        Assert.False(manager.SelectService("NOSUCH"));
+        Assert.False(manager.CanCheckConnectionStatus());
+        Assert.Equal(ResultCode.NotConfigured, manager.Status.Code);
+    }
+
+    [Fact]
     public void NewService_CopiesTheInstall_StartsFromTheDefaultSettings_IsListedWithItsNames_ExistingNameRefused()
     {
         var manager = new MainService();

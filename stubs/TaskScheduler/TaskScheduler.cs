@@ -20,6 +20,7 @@ public enum TaskRunLevel
 
 public enum TaskState
 {
+    Queued = 2,
     Ready = 3,
     Running = 4,
 }

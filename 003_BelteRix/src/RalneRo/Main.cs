@@ -187,6 +187,8 @@ namespace RalneRo
                 pnlJobs.Visible = false;
                 pnlAbout.Visible = false;
                 lblPanelHeading.Visible = true;
+                lblPanelHeading.Text = _mainService.CurrentSettings.DirectoryName;
+                lblServiceStatus.Text = _mainService.Status.ResultText;
                 pnlService.BringToFront();
                 pnlService.Visible = true;
                 dtaPrinterList.DataSource = null;

@@ -217,8 +217,8 @@ namespace BelteRix.Bridge.Manager
         }
         public bool SelectService(string name)
         {
-            // Lookup is by DirectoryName and ignores case. When nothing matches, the current
-            // settings stay null, and the call to TransferCurrentToProposed below then throws.
+            // Lookup is by DirectoryName and ignores case. When nothing matches, the current and
+            // proposed settings stay null and the result is false.
             _currentSettings = null;
             _currentSettings = _settingsList.Where(x => x.Value.DirectoryName.ToLower().Equals(name.ToLower())).Select(x => x.Value).FirstOrDefault();
             _companyList.Clear();
@@ -226,7 +226,8 @@ namespace BelteRix.Bridge.Manager
             // The proposed settings are cleared first so that the service-name lookup in
             // GetWindowsServiceStatus uses the copy made from the newly selected instance.
             _proposedSettings = null;
-            TransferCurrentToProposed();
+            if (_currentSettings != null)
+                TransferCurrentToProposed();
             GetWindowsServiceStatus();
             return (_currentSettings != null);
         }
@@ -280,8 +281,8 @@ namespace BelteRix.Bridge.Manager
         public bool IsOnPremise()
         {
             // Any server address that does not start with the Business Central cloud API address
-            // is treated as on-premise. A null Server throws here.
-            if (ProposedSettings.Server.ToLower().StartsWith("https://api.businesscentral.dynamics.com"))
+            // is treated as on-premise, a null Server too.
+            if ((ProposedSettings.Server ?? string.Empty).ToLower().StartsWith("https://api.businesscentral.dynamics.com"))
             {
                 return false;
             }
@@ -347,10 +348,9 @@ namespace BelteRix.Bridge.Manager
             {
                 try
                 {
-                    // This is a non-recursive delete, so it only succeeds if the folder is still
-                    // empty. A half-copied folder is left in place, and any error from the delete
-                    // is ignored.
-                    System.IO.Directory.Delete(Support.GetBaseDirectory() + "\\" + name);
+                    // The half-copied folder is removed with its contents, so the name can be
+                    // used again; any error from the delete is ignored.
+                    System.IO.Directory.Delete(Support.GetBaseDirectory() + "\\" + name, true);
                 }
                 catch
                 {
@@ -389,19 +389,21 @@ namespace BelteRix.Bridge.Manager
                 td.Actions.Add(new ExecAction(printingExe, null, null));
                 string taskName = $"BelteRix Bridge Printers {Guid.NewGuid()}";
                 Microsoft.Win32.TaskScheduler.Task t = ts.RootFolder.RegisterTaskDefinition(taskName, td);
+                string jsonPath = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "BelteRix Bridge"), "Printers.json");
+                // A file left by an earlier run is not read as this run's.
+                File.Delete(jsonPath);
                 t.Run();
-                // This polls every 500 ms until the task leaves the Running state and has no
-                // timeout. If the task never starts, the loop may be skipped before the file is
-                // written.
-                while (t.State == TaskState.Running)
+                // This polls every 500 ms while the task is queued or running, or has not yet
+                // written the file, for at most two minutes.
+                DateTime timeout = DateTime.Now.AddMinutes(2);
+                while (t.State == TaskState.Queued || t.State == TaskState.Running || !File.Exists(jsonPath))
                 {
                     Thread.Sleep(500);
                     t = ts.GetTask(taskName);
-                    if (t.State != TaskState.Running)
+                    if (DateTime.Now > timeout)
                         break;
                 }
                 ts.RootFolder.DeleteTask(taskName, false);
-                string jsonPath = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "BelteRix Bridge"), "Printers.json");
                 if (File.Exists(jsonPath) == false)
                     return printerList;
                 foreach (PrinterPayloadResult printerJson in System.Text.Json.JsonSerializer.Deserialize<List<PrinterPayloadResult>>(System.IO.File.ReadAllText(jsonPath)))
@@ -410,7 +412,7 @@ namespace BelteRix.Bridge.Manager
                     // A driver whose name contains "sato" is always treated as SBPL (Sato), even when the
                     // payload marks it as thermal. Other thermal printers are treated as ZPL, and
                     // everything else as PDF.
-                    bool isSatoPrinter = printerJson.DriverName.ToLower().Contains("sato");
+                    bool isSatoPrinter = (printerJson.DriverName ?? string.Empty).ToLower().Contains("sato");
                     if (isSatoPrinter)
                         isThermalPrinter = false;
                     var printerCodebase = PrinterCodebase.PDF;
@@ -429,7 +431,7 @@ namespace BelteRix.Bridge.Manager
                                 ID = $"{ProposedSettings.ServiceCode}-{printerJson.PrinterName}",
                                 ServiceCode = ProposedSettings.ServiceCode,
                                 Name = printerJson.PrinterName,
-                                Description = printerJson.Payload.Description,
+                                Description = printerJson.Payload?.Description,
                                 Codebase = printerCodebase,
                                 Payload = printerJson.PayloadJson
                             };
@@ -441,7 +443,7 @@ namespace BelteRix.Bridge.Manager
                                 ID = printerJson.PrinterName,
                                 ServiceCode = ProposedSettings.ServiceCode,
                                 Name = printerJson.PrinterName,
-                                Description = printerJson.Payload.Description,
+                                Description = printerJson.Payload?.Description,
                                 Codebase = printerCodebase,
                                 Payload = printerJson.PayloadJson
                             };
@@ -598,6 +600,8 @@ namespace BelteRix.Bridge.Manager
             {
                 _companyList.Clear();
                 _serviceCodeList.Clear();
+                _printers.Clear();
+                _jobs.Clear();
                 if (client.TestConnection())
                 {
                     Status = client.Result;
@@ -606,7 +610,7 @@ namespace BelteRix.Bridge.Manager
                     ProposedSettings.Direction = client.Direction;
                     _companyList.AddRange(client.Companies);
                     _serviceCodeList.AddRange(client.Services);
-                    // Printers and jobs are appended and never cleared, so repeated tests add
+                    // Printers and jobs are cleared above, so repeated tests do not add
                     // duplicate entries.
                     _printers.AddRange(client.Printers);
                     _jobs.AddRange(client.Jobs);
