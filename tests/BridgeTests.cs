@@ -89,6 +89,7 @@ public class BridgeTests(BusinessCentralFixture fixture)
     public void SendJobLogs_SendsJsonThatSettlesTheEntryWithItsStatusAndLastMessage()
     {
         Configuration.Settings = fixture.SettingsFor(BusinessCentralFixture.Standard);
+        Configuration.Service = new Service { Code = "" };
         var client = new Client(Configuration.Settings);
         Assert.True(client.TestConnection());
         int entry = fixture.Queue(BusinessCentralFixture.Standard, "Print", "", "TEST_PRINTER", "^XA^XZ");

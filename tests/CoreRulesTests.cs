@@ -103,6 +103,8 @@ public class CoreRulesTests
     [Fact]
     public void SqlClient_AMalformedConnectionStringIsLogged_AndTheClientStillDisposes()
     {
+        // A plug-in uses it inside a running service.
+        Configuration.Service = new Service { Code = "JOBIN" };
         var log = new LogEntries(NullLogger.Instance);
         var sql = new SqlClient("not a connection string", log, "SQL");
         Assert.False(sql.IsConnected);
