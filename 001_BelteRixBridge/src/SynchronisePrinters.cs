@@ -23,7 +23,7 @@ namespace BelteRix.Bridge
                 bool thermal = payload.IsThermalPrinter;
                 // The driver name marks SATO printers; these are forced to non-thermal so they
                 // take the SBPL codebase rather than ZPL.
-                bool isSato = payload.DriverName.ToLower().Contains("sato");
+                bool isSato = (payload.DriverName ?? string.Empty).ToLower().Contains("sato");
 
                 if (isSato)
                 {
