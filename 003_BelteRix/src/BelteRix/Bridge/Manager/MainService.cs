@@ -391,7 +391,8 @@ namespace BelteRix.Bridge.Manager
                 Microsoft.Win32.TaskScheduler.Task t = ts.RootFolder.RegisterTaskDefinition(taskName, td);
                 string jsonPath = Path.Combine(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "BelteRix Bridge"), "Printers.json");
                 // A file left by an earlier run is not read as this run's.
-                File.Delete(jsonPath);
+                if (File.Exists(jsonPath))
+                    File.Delete(jsonPath);
                 t.Run();
                 // This polls every 500 ms while the task is queued or running, or has not yet
                 // written the file, for at most two minutes.
