@@ -293,7 +293,7 @@ namespace BelteRix.Bridge.Core
 						if (service.type.ToLower() == "job")
 							queueType = QueueType.Job;
 
-						Service service1 = new Service
+						Service newService = new Service
 						{
 							Code = service.code,
 							Description = service.description,
@@ -304,7 +304,7 @@ namespace BelteRix.Bridge.Core
 							Type = queueType
 						};
 
-						_serviceObjects.Add(new KeyValuePair<string, Service>(service.code, service1));
+						_serviceObjects.Add(new KeyValuePair<string, Service>(service.code, newService));
 					}
 
 					return true;
@@ -605,12 +605,10 @@ namespace BelteRix.Bridge.Core
 
 				jsonData = jsonData + "}";
 
-				Task<string> task = null;
-
 				if (!_settings.EnhancedMode)
 					SwitchCompanyID(_companies.FirstOrDefault().Key);
 
-				task = Task.Run(async () => await SendRequest(HttpMethod.Post, "syncPrinters", "application/json", jsonData));
+				Task<string> task = Task.Run(async () => await SendRequest(HttpMethod.Post, "syncPrinters", "application/json", jsonData));
 				task.Wait();
 
 				if (!_settings.EnhancedMode)
@@ -656,12 +654,10 @@ namespace BelteRix.Bridge.Core
 
 				jsonData = jsonData + "}";
 
-				Task<string> task = null;
-
 				if (!_settings.EnhancedMode)
 					SwitchCompanyID(_companies.FirstOrDefault().Key);
 
-				task = Task.Run(async () => await SendRequest(HttpMethod.Post, "syncPrinters", "application/json", jsonData));
+				Task<string> task = Task.Run(async () => await SendRequest(HttpMethod.Post, "syncPrinters", "application/json", jsonData));
 				task.Wait();
 
 				if (!_settings.EnhancedMode)
@@ -720,9 +716,7 @@ namespace BelteRix.Bridge.Core
 
 				jsonData = jsonData + "}";
 
-				Task<string> task = null;
-
-				task = Task.Run(async () => await SendRequest(HttpMethod.Post, "syncJobs", "application/json", jsonData));
+				Task<string> task = Task.Run(async () => await SendRequest(HttpMethod.Post, "syncJobs", "application/json", jsonData));
 				task.Wait();
 
 				if (task.Result == null)
@@ -889,7 +883,7 @@ namespace BelteRix.Bridge.Core
 				if (_settings.TrustAllCertificates)
 				{
 					handler.ClientCertificateOptions = ClientCertificateOption.Manual;
-					handler.ServerCertificateCustomValidationCallback = (httpRequestMessage, cert, cetChain, policyErrors) =>
+					handler.ServerCertificateCustomValidationCallback = (httpRequestMessage, cert, certChain, policyErrors) =>
 					{
 						return true;
 					};
@@ -1029,7 +1023,7 @@ namespace BelteRix.Bridge.Core
 				if (_settings.TrustAllCertificates)
 				{
 					handler.ClientCertificateOptions = ClientCertificateOption.Manual;
-					handler.ServerCertificateCustomValidationCallback = (httpRequestMessage, cert, cetChain, policyErrors) =>
+					handler.ServerCertificateCustomValidationCallback = (httpRequestMessage, cert, certChain, policyErrors) =>
 					{
 						return true;
 					};
@@ -1176,7 +1170,7 @@ namespace BelteRix.Bridge.Core
 				if (_settings.EnhancedMode)
 					callUrl = "companyLogs";
 
-				int redirectCount = 0;
+				int retryCount = 0;
 
 				//Make this a synchronous call or we will have weird behaviour - large log files and similar issues
 				while (true)
@@ -1185,8 +1179,8 @@ namespace BelteRix.Bridge.Core
 					task.Wait();
 					if (task.Result == "TooManyRequests")
 					{
-						redirectCount++;
-						if (redirectCount > Max429Retries)
+						retryCount++;
+						if (retryCount > Max429Retries)
 							break;
 
 						Task.Delay(TimeSpan.FromSeconds(1)).Wait();
@@ -1223,7 +1217,7 @@ namespace BelteRix.Bridge.Core
 				if (_settings.EnhancedMode)
 					callUrl = "companyLogs";
 
-				int redirectCount = 0;
+				int retryCount = 0;
 
 				//Make this a synchronous call or we will have weird behaviour - large log files and similar issues
 				while (true)
@@ -1232,8 +1226,8 @@ namespace BelteRix.Bridge.Core
 					task.Wait();
 					if (task.Result == "TooManyRequests")
 					{
-						redirectCount++;
-						if (redirectCount > Max429Retries)
+						retryCount++;
+						if (retryCount > Max429Retries)
 							break;
 
 						Task.Delay(TimeSpan.FromSeconds(1)).Wait();
@@ -1275,7 +1269,7 @@ namespace BelteRix.Bridge.Core
 
 			var jsonData = new StringBuilder();
 			jsonData.Append("{ \"id\": ");
-			jsonData.Append((string)queueID.ToString());
+			jsonData.Append(queueID.ToString());
 
 			if (_settings.EnhancedMode)
 			{
@@ -1283,12 +1277,12 @@ namespace BelteRix.Bridge.Core
 				jsonData.Append(Configuration.Service.Code);
 				jsonData.Append("\"");
 				jsonData.Append(", \"relatedID\": ");
-				jsonData.Append((string)queueID.ToString());
+				jsonData.Append(queueID.ToString());
 			}
 			else
 			{
 				jsonData.Append(", \"relatedID\": ");
-				jsonData.Append((string)queueID.ToString());
+				jsonData.Append(queueID.ToString());
 			}
 
 			jsonData.Append(", \"status\": \"");
@@ -1342,7 +1336,7 @@ namespace BelteRix.Bridge.Core
 					jsonData.Append(", ");
 
 				jsonData.Append("{ \"eventID\": ");
-				jsonData.Append((string)entry.EventId.ToString());
+				jsonData.Append(entry.EventId.ToString());
 				jsonData.Append(", \"level\": \"");
 
 				switch (entry.Type)
@@ -1425,7 +1419,7 @@ namespace BelteRix.Bridge.Core
 					jsonData.Append(", ");
 
 				jsonData.Append("{ \"eventID\": ");
-				jsonData.Append((string)entry.EventId.ToString());
+				jsonData.Append(entry.EventId.ToString());
 				jsonData.Append(", \"level\": \"");
 
 				switch (entry.Type)
