@@ -26,9 +26,8 @@ namespace BelteRix.Bridge.Core
             List<Type> classes = new List<Type>();
 
             string assemblyName = Path.GetFileName(file);
-            Assembly[] asm = AppDomain.CurrentDomain.GetAssemblies();
 
-            Assembly assembly = IsAssemblyLoaded(assemblyName);
+            Assembly assembly = FindLoadedAssembly(assemblyName);
             if (assembly == null)
             {
                 assembly = Assembly.LoadFrom(file);
@@ -73,12 +72,11 @@ namespace BelteRix.Bridge.Core
                 return null;
             }
 
-            Type[] types = new Type[0];
-            ConstructorInfo cs = t.GetConstructor(types);
+            ConstructorInfo constructor = t.GetConstructor(Type.EmptyTypes);
 
-            if (cs != null)
+            if (constructor != null)
             {
-                object o = cs.Invoke(null);
+                object o = constructor.Invoke(null);
                 if (o == null)
                 {
                     throw new ArgumentException("Can't instantiate type " + typeName);
@@ -101,10 +99,10 @@ namespace BelteRix.Bridge.Core
         /// </summary>
         private static Type ResolveType(string typeString, string plugInFolder)
         {
-            int il = typeString.IndexOf(",");
-            string typeName = typeString.Substring(0, il).Trim();
-            string assemblyName = typeString.Substring(il + 1).Trim();
-            Assembly asm = IsAssemblyLoaded(assemblyName + ".dll");
+            int commaIndex = typeString.IndexOf(",");
+            string typeName = typeString.Substring(0, commaIndex).Trim();
+            string assemblyName = typeString.Substring(commaIndex + 1).Trim();
+            Assembly asm = FindLoadedAssembly(assemblyName + ".dll");
 
             if (asm != null)
             {
@@ -152,7 +150,7 @@ namespace BelteRix.Bridge.Core
         /// Compares against the module file name, for example "MyPlugIn.dll", ignoring case;
         /// returns the first match or null.
         /// </summary>
-        private static Assembly IsAssemblyLoaded(string plugInName)
+        private static Assembly FindLoadedAssembly(string plugInName)
         {
             Assembly[] asm = AppDomain.CurrentDomain.GetAssemblies();
             Assembly rtn = null;

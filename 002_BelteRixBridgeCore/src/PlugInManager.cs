@@ -54,34 +54,28 @@ namespace BelteRix.Bridge.Core
                     // This is the dll
                     byte[] dllBytes = File.ReadAllBytes(f.FullName);
 
+                    Assembly assembly = Assembly.Load(dllBytes);
+
+                    Type[] asmTypes = assembly.GetTypes();
+
+                    if (asmTypes != null)
                     {
-                        Assembly assm = Assembly.Load(dllBytes);
-
-                        Type[] asmTypes = assm.GetTypes();
-
-                        if (asmTypes != null)
+                        foreach (Type t in asmTypes.Where(t => t.IsClass && !t.IsAbstract && t.GetInterfaces().Contains(typeof(IPlugIn))))
                         {
-                            foreach (Type t in asmTypes.Where(t => t.IsClass && !t.IsAbstract && t.GetInterfaces().Contains(typeof(IPlugIn))))
+                            //--- Load the plugin
+                            ConstructorInfo constructor = t.GetConstructor(Type.EmptyTypes);
+
+                            if (constructor != null)
                             {
-                                Type classType = assm.GetType(t.FullName, false, false);
+                                IPlugIn p = (IPlugIn)constructor.Invoke(null);
 
-                                //--- Load the plugin
-                                Type[] types = new Type[0];
-
-                                ConstructorInfo cs = classType.GetConstructor(types);
-
-                                if (cs != null)
+                                if (p != null)
                                 {
-                                    IPlugIn p = (IPlugIn)cs.Invoke(null);
+                                    p.AssemblyName = t.UnderlyingSystemType.Namespace;
+                                    p.ClassName = t.UnderlyingSystemType.Name;
+                                    p.FileName = f.Name;
 
-                                    if (p != null)
-                                    {
-                                        p.AssemblyName = t.UnderlyingSystemType.Namespace;
-                                        p.ClassName = t.UnderlyingSystemType.Name;
-                                        p.FileName = f.Name;
-
-                                        _plugIns.Add(p);
-                                    }
+                                    _plugIns.Add(p);
                                 }
                             }
                         }
@@ -94,17 +88,17 @@ namespace BelteRix.Bridge.Core
                     // Returns a list of classes in the plugin dll
                     List<Type> classes = ObjectFactory.GetPlugInClasses(f.FullName);
 
-                    foreach (Type manType in classes)
+                    foreach (Type plugInType in classes)
                     {
                         // Builds "FullName,ModuleNameWithoutExtension" for ObjectFactory.Create.
                         // For example module "Jobs.PlugIn.dll" gives "Jobs.PlugIn", which
                         // ResolveType turns back into "Jobs.PlugIn.dll".
-                        IPlugIn plugIn = (IPlugIn)ObjectFactory.Create(manType.FullName + "," + manType.Module.ToString().Substring(0, manType.Module.ToString().LastIndexOf(".")), objDir.FullName);
+                        IPlugIn plugIn = (IPlugIn)ObjectFactory.Create(plugInType.FullName + "," + plugInType.Module.ToString().Substring(0, plugInType.Module.ToString().LastIndexOf(".")), objDir.FullName);
 
                         if (plugIn != null)
                         {
-                            plugIn.AssemblyName = manType.UnderlyingSystemType.Namespace;
-                            plugIn.ClassName = manType.UnderlyingSystemType.Name;
+                            plugIn.AssemblyName = plugInType.UnderlyingSystemType.Namespace;
+                            plugIn.ClassName = plugInType.UnderlyingSystemType.Name;
                             plugIn.FileName = f.Name;
 
                             _plugIns.Add(plugIn);
