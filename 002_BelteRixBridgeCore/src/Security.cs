@@ -138,7 +138,7 @@ namespace BelteRix.Bridge.Core
 
         public string Encrypt(string text)
         {
-            byte[] array;
+            byte[] encryptedArray;
             byte[] input = Encoding.UTF8.GetBytes(text);
             SHA512 shaM = SHA512.Create();
             byte[] keyBytes = new byte[24];
@@ -149,22 +149,22 @@ namespace BelteRix.Bridge.Core
                 aes.Key = keyBytes;
 
                 using ICryptoTransform encryptor = aes.CreateEncryptor(aes.Key, aes.IV);
-                using (MemoryStream Stream = new MemoryStream())
+                using (MemoryStream encryptedStream = new MemoryStream())
                 {
-                    using (CryptoStream cryptoStream = new CryptoStream(Stream, encryptor, CryptoStreamMode.Write))
+                    using (CryptoStream cryptoStream = new CryptoStream(encryptedStream, encryptor, CryptoStreamMode.Write))
                     {
-                        using (MemoryStream plainStream = new MemoryStream((byte[])input))
+                        using (MemoryStream plainStream = new MemoryStream(input))
                         {
                             plainStream.CopyTo(cryptoStream);
                         }
                     }
 
-                    array = Stream.ToArray();
+                    encryptedArray = encryptedStream.ToArray();
                 }
 
-                byte[] encryptedText = new byte[aes.IV.Length + array.Length];
+                byte[] encryptedText = new byte[aes.IV.Length + encryptedArray.Length];
                 Array.ConstrainedCopy(aes.IV, 0, encryptedText, 0, aes.IV.Length);
-                Array.ConstrainedCopy(array, 0, encryptedText, aes.IV.Length, array.Length);
+                Array.ConstrainedCopy(encryptedArray, 0, encryptedText, aes.IV.Length, encryptedArray.Length);
 
                 return Convert.ToBase64String(encryptedText);
             }
@@ -196,7 +196,7 @@ namespace BelteRix.Bridge.Core
                     {
                         using (CryptoStream cryptoStream = new CryptoStream(outputStream, decryptor, CryptoStreamMode.Write))
                         {
-                            using (MemoryStream inputStream = new MemoryStream((byte[])encryptedArray))
+                            using (MemoryStream inputStream = new MemoryStream(encryptedArray))
                                 inputStream.CopyTo(cryptoStream);
                         }
 

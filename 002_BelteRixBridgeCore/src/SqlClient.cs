@@ -45,7 +45,7 @@ namespace BelteRix.Bridge.Core
         public bool IsConnected
         {
             // Check if the connection is open
-            get { return (_connection != null && _connection.State == ConnectionState.Open) ? true : false; }
+            get { return _connection != null && _connection.State == ConnectionState.Open; }
         }
 
         public string ServerName

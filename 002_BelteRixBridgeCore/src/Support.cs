@@ -43,7 +43,7 @@ namespace BelteRix.Bridge.Core
                 settings.Converters.Add(new Newtonsoft.Json.Converters.StringEnumConverter());
                 // ExpandoObjectConverter turns nested objects into ExpandoObjects and arrays into
                 // lists, so the dynamic "value" member can be indexed.
-                dynamic? deserializedObject = Newtonsoft.Json.JsonConvert.DeserializeObject<ExpandoObject>(jsonData, settings) as dynamic;
+                dynamic? deserializedObject = Newtonsoft.Json.JsonConvert.DeserializeObject<ExpandoObject>(jsonData, settings);
 
                 if (deserializedObject != null)
                     return deserializedObject.value[0];
@@ -65,7 +65,7 @@ namespace BelteRix.Bridge.Core
                 var settings = new JsonSerializerSettings();
                 settings.Converters.Add(new Newtonsoft.Json.Converters.ExpandoObjectConverter());
                 settings.Converters.Add(new Newtonsoft.Json.Converters.StringEnumConverter());
-                dynamic? deserializedObject = Newtonsoft.Json.JsonConvert.DeserializeObject<ExpandoObject>(jsonData, settings) as dynamic;
+                dynamic? deserializedObject = Newtonsoft.Json.JsonConvert.DeserializeObject<ExpandoObject>(jsonData, settings);
 
                 List<object?> result = new List<object?>();
 

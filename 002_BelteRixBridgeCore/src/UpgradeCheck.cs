@@ -22,8 +22,7 @@ namespace BelteRix.Bridge.Core
             // IsUpgradeAvailable and get true first.
             _upgradeStateManager = new UpgradeStateManager(CurrentDirectory());
 
-            var skip= _upgradeStateManager.ShouldSkipUpgrade(MasterVersion().ToString());
-            if (skip)
+            if (_upgradeStateManager.ShouldSkipUpgrade(MasterVersion().ToString()))
             {
                 result = $"Version {MasterVersion()} previously failed.";
                 return false;

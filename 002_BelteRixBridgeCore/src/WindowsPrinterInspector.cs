@@ -190,8 +190,8 @@ public static class WindowsPrinterInspector
         // CharSet.Auto on the import makes the native call Unicode or ANSI to match this size, so
         // the slot width in bytes follows the same choice.
         var charSize = Marshal.SystemDefaultCharSize;
-        var totalBytes = charsPerEntry * charSize;
-        var buffer = Marshal.AllocHGlobal(count * totalBytes);
+        var bytesPerEntry = charsPerEntry * charSize;
+        var buffer = Marshal.AllocHGlobal(count * bytesPerEntry);
         try {
             var actual = NativeMethods.DeviceCapabilities(printerName, portName, (short)capability, buffer, IntPtr.Zero);
             if (actual <= 0) {
@@ -200,10 +200,10 @@ public static class WindowsPrinterInspector
 
             var values = new string[actual];
             for (var index = 0; index < actual; index++) {
-                var value = IntPtr.Add(buffer, index * totalBytes);
+                var pointer = IntPtr.Add(buffer, index * bytesPerEntry);
                 var name = charSize == 2
-                    ? Marshal.PtrToStringUni(value, charsPerEntry)
-                    : Marshal.PtrToStringAnsi(value, charsPerEntry);
+                    ? Marshal.PtrToStringUni(pointer, charsPerEntry)
+                    : Marshal.PtrToStringAnsi(pointer, charsPerEntry);
                 // Each fixed slot is padded after the terminator; cutting at the first null and
                 // trimming leaves only the visible name.
                 values[index] = TrimNulls(name);
