@@ -168,7 +168,7 @@ namespace BelteRix.Bridge
             {
                 if (releaseNotes.Length > 0) 
                 { 
-                    _systemLog.AddInformation(LogEvents.SDReleaseNotes, LogEvents.EventDescription(LogEvents.SDReleaseNotes, releaseNotes));
+                    _systemLog.AddInformation(LogEvents.SDUpgradeAborted, LogEvents.EventDescription(LogEvents.SDUpgradeAborted, releaseNotes));
                 }
                 _client.SendSystemLogs(_systemLog, true);
                 Thread.Sleep(1000);

@@ -279,7 +279,7 @@ public static class LogEvents
     public const int SDUpgradeLaunched = 207;
     public const int CheckPrintersWithBelteRix = 208;
     public const int CheckPrinterStatusesWithBelteRix = 209;
-    public const int SDReleaseNotes = 210;
+    public const int SDUpgradeAborted = 210;
     public const int SDVersionMatched = 211;
     public const int PrintZPL = 305;
     public const int PrintZPLTest = 307;
