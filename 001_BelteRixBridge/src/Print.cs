@@ -48,18 +48,18 @@ public class Print
     }
   }
 
-  private bool PrintDocument(string serviceCode, string printer, string codebase, string filename, string userId, string data, bool isBase64)
+  private bool PrintDocument(string serviceCode, string printerId, string codebase, string filename, string userId, string data, bool isBase64)
   {
     try
     {
       //
       // Check the printer first
       //
-      BelteRix.Bridge.Core.Printer prnt = Configuration.Service.Printers.Where(x => x.ID.Equals(printer)).FirstOrDefault();
+      BelteRix.Bridge.Core.Printer prnt = Configuration.Service.Printers.Where(x => x.ID.Equals(printerId)).FirstOrDefault();
       // The printer ID must match a configured printer exactly; an unknown ID fails the entry.
-      if (prnt == null || prnt == null)
+      if (prnt == null)
       {
-        _log.AddError(303, LogEvents.EventDescription(303, printer));
+        _log.AddError(303, LogEvents.EventDescription(303, printerId));
         return false;
       }
 
