@@ -48,11 +48,11 @@ public class PrintSBPL
       //
       // Print the job
       //
-      int rc;
+      int errorCode;
       // On failure the spooler error code is logged.
-      if (!PrintToQueue.SendStringToPrinter(prnt.Name, documentName, sbpl, out rc))
+      if (!PrintToQueue.SendStringToPrinter(prnt.Name, documentName, sbpl, out errorCode))
       { 
-        _log.AddError(318, LogEvents.EventDescription(318, prnt.Name, rc.ToString()));
+        _log.AddError(318, LogEvents.EventDescription(318, prnt.Name, errorCode.ToString()));
         return false;
       }
 
