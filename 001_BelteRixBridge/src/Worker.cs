@@ -147,11 +147,9 @@ namespace BelteRix.Bridge
                 _systemLog.AddInformation(LogEvents.SDVersionNotMatched, LogEvents.EventDescription(LogEvents.SDVersionNotMatched, currentVersion.ToString(), masterVersion.ToString()));
             }
 
-            string releaseNotes = "";
-
-            // releaseNotes is filled through the out argument even when no upgrade is offered, and
+            // abortReason is filled through the out argument even when no upgrade is offered, and
             // is logged below when not empty.
-            if (upgradeCheck.IsUpgradeAvailable(out releaseNotes))
+            if (upgradeCheck.IsUpgradeAvailable(out string abortReason))
             {
                 _systemLog.AddInformation(LogEvents.SDUpgradeLaunched, LogEvents.EventDescription(LogEvents.SDUpgradeLaunched, masterVersion.ToString()));
                 // The pauses give the log send and the updater launch time before the process
@@ -166,9 +164,9 @@ namespace BelteRix.Bridge
             }
             else
             {
-                if (releaseNotes.Length > 0) 
+                if (abortReason.Length > 0) 
                 { 
-                    _systemLog.AddInformation(LogEvents.SDUpgradeAborted, LogEvents.EventDescription(LogEvents.SDUpgradeAborted, releaseNotes));
+                    _systemLog.AddInformation(LogEvents.SDUpgradeAborted, LogEvents.EventDescription(LogEvents.SDUpgradeAborted, abortReason));
                 }
                 _client.SendSystemLogs(_systemLog, true);
                 Thread.Sleep(1000);
