@@ -18,12 +18,12 @@ namespace BelteRix.Bridge
 
             var payloads = new PrinterPayloadService().BuildPayloadsForAllInstalledPrinters();
 
-            foreach (PrinterPayloadResult payload in payloads)
+            foreach (PrinterPayloadResult printerResult in payloads)
             {
-                bool thermal = payload.IsThermalPrinter;
+                bool thermal = printerResult.IsThermalPrinter;
                 // The driver name marks SATO printers; these are forced to non-thermal so they
                 // take the SBPL codebase rather than ZPL.
-                bool isSato = (payload.DriverName ?? string.Empty).ToLower().Contains("sato");
+                bool isSato = (printerResult.DriverName ?? string.Empty).ToLower().Contains("sato");
 
                 if (isSato)
                 {
@@ -46,7 +46,7 @@ namespace BelteRix.Bridge
 
                 // Virtual print queues such as PDF, OneNote and Snagit are left out so they are
                 // never offered as label printers.
-                if (!(payload.PrinterName.ToLower().Contains("microsoft print to pdf") | payload.PrinterName.ToLower().Contains("onenote") | payload.PrinterName.ToLower().Contains("snagit")))
+                if (!(printerResult.PrinterName.ToLower().Contains("microsoft print to pdf") | printerResult.PrinterName.ToLower().Contains("onenote") | printerResult.PrinterName.ToLower().Contains("snagit")))
                 {
 
                     Printer printer;
@@ -57,29 +57,29 @@ namespace BelteRix.Bridge
                     {
                         printer = new Printer
                         {
-                            ID = $"{Configuration.Settings.ServiceCode}-{payload.PrinterName}",
+                            ID = $"{Configuration.Settings.ServiceCode}-{printerResult.PrinterName}",
                             ServiceCode = Configuration.Settings.ServiceCode,
-                            Name = payload.PrinterName,
-                            Description = payload.Payload?.Description,
+                            Name = printerResult.PrinterName,
+                            Description = printerResult.Payload?.Description,
                             Codebase = codeBase,
-                            Payload = payload.PayloadJson
+                            Payload = printerResult.PayloadJson
                         };
                     }
                     else
                     {
                         printer = new Printer
                         {  
-                            ID = payload.PrinterName,
+                            ID = printerResult.PrinterName,
                             ServiceCode = Configuration.Settings.ServiceCode,
-                            Name = payload.PrinterName,
-                            Description = payload.Payload?.Description,
+                            Name = printerResult.PrinterName,
+                            Description = printerResult.Payload?.Description,
                             Codebase = codeBase,
-                            Payload = payload.PayloadJson
+                            Payload = printerResult.PayloadJson
                         };
                     }
 
 
-                    BusinessCentralPrinterPayload bcPayload = payload.Payload;
+                    BusinessCentralPrinterPayload bcPayload = printerResult.Payload;
                     if (bcPayload != null)
                     {
                         // Only the first paper tray sets the source, kind and size; any further
@@ -132,7 +132,7 @@ namespace BelteRix.Bridge
                         }
                     }
 
-                    WindowsPrinterInfo printerInfo = payload.WindowsPrinter;
+                    WindowsPrinterInfo printerInfo = printerResult.WindowsPrinter;
 
                     if (printerInfo != null)
                     {
