@@ -292,7 +292,6 @@ namespace BelteRix.Bridge.Manager
         {
             DirectoryInfo baseDirectory = new DirectoryInfo(Support.GetBaseDirectory());
             DirectoryInfo[] services = baseDirectory.GetDirectories();
-            Security security = new Security();
             foreach (DirectoryInfo serviceDir in services)
             {
                 // Only folder names are checked, case-insensitively. A name that is free here can
@@ -315,13 +314,13 @@ namespace BelteRix.Bridge.Manager
                 // overwrite, so it fails if the target folder already holds files, and that sends
                 // control to the catch below.
                 CopyDirectory(Support.GetBaseDirectory() + "\\runtimes", newServicePath + "runtimes", true);
-                foreach (FileInfo config in baseDirectory.GetFiles())
+                foreach (FileInfo file in baseDirectory.GetFiles())
                 {
                     // Every top-level file is copied except the manager's own files and
                     // redistributable installers. The unwanted copies are then removed one by one
                     // below.
-                    if (!config.Name.ToLower().Contains("belterix bridge manager") && !config.Name.ToLower().Contains("vcredist"))
-                        System.IO.File.Copy(config.FullName, newServicePath + config.Name, true);
+                    if (!file.Name.ToLower().Contains("belterix bridge manager") && !file.Name.ToLower().Contains("vcredist"))
+                        System.IO.File.Copy(file.FullName, newServicePath + file.Name, true);
                 }
                 if (System.IO.File.Exists(newServicePath + "appsettings.Development.json"))
                     System.IO.File.Delete(newServicePath + "appsettings.Development.json");
@@ -407,13 +406,13 @@ namespace BelteRix.Bridge.Manager
                 ts.RootFolder.DeleteTask(taskName, false);
                 if (File.Exists(jsonPath) == false)
                     return printerList;
-                foreach (PrinterPayloadResult printerJson in System.Text.Json.JsonSerializer.Deserialize<List<PrinterPayloadResult>>(System.IO.File.ReadAllText(jsonPath)))
+                foreach (PrinterPayloadResult printerResult in System.Text.Json.JsonSerializer.Deserialize<List<PrinterPayloadResult>>(System.IO.File.ReadAllText(jsonPath)))
                 {
-                    bool isThermalPrinter = printerJson.IsThermalPrinter;
+                    bool isThermalPrinter = printerResult.IsThermalPrinter;
                     // A driver whose name contains "sato" is always treated as SBPL (Sato), even when the
                     // payload marks it as thermal. Other thermal printers are treated as ZPL, and
                     // everything else as PDF.
-                    bool isSatoPrinter = (printerJson.DriverName ?? string.Empty).ToLower().Contains("sato");
+                    bool isSatoPrinter = (printerResult.DriverName ?? string.Empty).ToLower().Contains("sato");
                     if (isSatoPrinter)
                         isThermalPrinter = false;
                     var printerCodebase = PrinterCodebase.PDF;
@@ -422,36 +421,36 @@ namespace BelteRix.Bridge.Manager
                     else if (isSatoPrinter)
                         printerCodebase = PrinterCodebase.SBPL;
                     // Virtual printers such as PDF, OneNote and Snagit are left out of the list.
-                    if (!(printerJson.PrinterName.ToLower().Contains("microsoft print to pdf") | printerJson.PrinterName.ToLower().Contains("onenote") | printerJson.PrinterName.ToLower().Contains("snagit")))
+                    if (!(printerResult.PrinterName.ToLower().Contains("microsoft print to pdf") | printerResult.PrinterName.ToLower().Contains("onenote") | printerResult.PrinterName.ToLower().Contains("snagit")))
                     {
                         Printer printer;
                         if (ProposedSettings.EnhancedMode)
                         {
                             printer = new Printer()
                             {
-                                ID = $"{ProposedSettings.ServiceCode}-{printerJson.PrinterName}",
+                                ID = $"{ProposedSettings.ServiceCode}-{printerResult.PrinterName}",
                                 ServiceCode = ProposedSettings.ServiceCode,
-                                Name = printerJson.PrinterName,
-                                Description = printerJson.Payload?.Description,
+                                Name = printerResult.PrinterName,
+                                Description = printerResult.Payload?.Description,
                                 Codebase = printerCodebase,
-                                Payload = printerJson.PayloadJson
+                                Payload = printerResult.PayloadJson
                             };
                         }
                         else
                         {
                             printer = new Printer()
                             {
-                                ID = printerJson.PrinterName,
+                                ID = printerResult.PrinterName,
                                 ServiceCode = ProposedSettings.ServiceCode,
-                                Name = printerJson.PrinterName,
-                                Description = printerJson.Payload?.Description,
+                                Name = printerResult.PrinterName,
+                                Description = printerResult.Payload?.Description,
                                 Codebase = printerCodebase,
-                                Payload = printerJson.PayloadJson
+                                Payload = printerResult.PayloadJson
                             };
                         }
-                        if (printerJson.Payload != null)
+                        if (printerResult.Payload != null)
                         {
-                            var paperTray = printerJson.Payload.PaperTrays.FirstOrDefault();
+                            var paperTray = printerResult.Payload.PaperTrays.FirstOrDefault();
                             if (paperTray != null)
                             {
                                 printer.PaperSource = paperTray.PaperSourceKind;
@@ -488,7 +487,7 @@ namespace BelteRix.Bridge.Manager
                                 }
                             }
                         }
-                        var printerInfo = printerJson.WindowsPrinter;
+                        var printerInfo = printerResult.WindowsPrinter;
                         if (printerInfo != null)
                         {
                             printer.Online = printerInfo.IsOnline;
@@ -512,13 +511,12 @@ namespace BelteRix.Bridge.Manager
                         }
                         if (printerInfo != null)
                         {
-                            foreach (var paperInfo in printerJson.WindowsPrinter.PaperSizes)
+                            foreach (var paperInfo in printerResult.WindowsPrinter.PaperSizes)
                             {
-                                string paperDimensions = "{0} x {1} mm";
                                 // Paper sizes are reported in tenths of a millimetre and shown in
                                 // whole millimetres, so 2100 x 2970 becomes "210 x 297 mm". A null
                                 // width or height throws.
-                                paperDimensions = string.Format(paperDimensions, paperInfo.WidthTenthsOfMillimeter.Value / 10, paperInfo.HeightTenthsOfMillimeter.Value / 10);
+                                string paperDimensions = string.Format("{0} x {1} mm", paperInfo.WidthTenthsOfMillimeter.Value / 10, paperInfo.HeightTenthsOfMillimeter.Value / 10);
                                 Printer.PaperSize ps = new Printer.PaperSize()
                                 {
                                     ID = printer.ID,
@@ -563,7 +561,7 @@ namespace BelteRix.Bridge.Manager
         {
             PlugInManager plugInManager = new PlugInManager();
             plugInManager.Initialise(ProposedSettings.DirectoryName, true);
-            List<Job> joblist = new List<Job>();
+            List<Job> jobList = new List<Job>();
             foreach (IPlugIn plugin in plugInManager.PlugIns)
             {
                 // Only plug-ins whose direction matches the instance's direction are offered. That
@@ -571,13 +569,13 @@ namespace BelteRix.Bridge.Manager
                 // TransferCurrentToProposed.
                 if (plugin.Direction == _proposedSettings.Direction)
                 {
-                    joblist.Add(new Job() { Code = plugin.JobCode, ServiceCode = ProposedSettings.ServiceCode, Direction = plugin.Direction, Name = plugin.Name, AssemblyName = plugin.AssemblyName, ClassName = plugin.ClassName, FileName = plugin.FileName });
+                    jobList.Add(new Job() { Code = plugin.JobCode, ServiceCode = ProposedSettings.ServiceCode, Direction = plugin.Direction, Name = plugin.Name, AssemblyName = plugin.AssemblyName, ClassName = plugin.ClassName, FileName = plugin.FileName });
                 }
             }
             Client client = new Client(ProposedSettings);
-            client.SynchroniseJobs(joblist);
+            client.SynchroniseJobs(jobList);
             client.GetJobs(true);
-            foreach (Job job in joblist)
+            foreach (Job job in jobList)
             {
                 // A job is matched to a server job by name and service code, ignoring case. Jobs
                 // with no match start disabled.
@@ -587,12 +585,11 @@ namespace BelteRix.Bridge.Manager
                 else
                     job.Enabled = false;
             }
-            return joblist;
+            return jobList;
         }
         public Version InstalledVersion()
         {
-            Version v = typeof(Program).Assembly.GetName().Version;
-            return v;
+            return typeof(Program).Assembly.GetName().Version;
         }
         public bool TestConfiguration()
         {
