@@ -800,7 +800,7 @@ namespace RalneRo
 
             lblPanelHeading.Text = "Printers";
 
-            using (var waiting = new Waiting($"Interrogating Printers"))
+            using (var waiting = new Waiting("Interrogating Printers"))
             {
                 waiting.Run(token =>
                 {
@@ -832,7 +832,7 @@ namespace RalneRo
 
             lblPanelHeading.Text = "Jobs";
 
-            using (var waiting = new Waiting($"Interrogating Jobs"))
+            using (var waiting = new Waiting("Interrogating Jobs"))
             {
                 waiting.Run(token =>
                 {
@@ -853,7 +853,6 @@ namespace RalneRo
                 return;
             }
 
-            int exitCode = 0;
             string errorData = string.Empty;
 
             using (var waiting = new Waiting($"Installing Service: {_mainService.CurrentSettings.DirectoryName}"))
@@ -861,7 +860,7 @@ namespace RalneRo
                 waiting.Run(token =>
                 {
                     UpdateProposedSettings();
-                    _backgroundResult = _mainService.InstallService(out exitCode, out errorData);
+                    _backgroundResult = _mainService.InstallService(out _, out errorData);
                 });
             }
             if (_backgroundResult)
@@ -891,7 +890,6 @@ namespace RalneRo
                 return;
             }
 
-            int exitCode = 0;
             string errorData = string.Empty;
 
             using (var waiting = new Waiting($"Uninstalling Service: {_mainService.CurrentSettings.DirectoryName}"))
@@ -899,7 +897,7 @@ namespace RalneRo
                 waiting.Run(token =>
                 {
                     UpdateProposedSettings();
-                    _backgroundResult = _mainService.UninstallService(out exitCode, out errorData);
+                    _backgroundResult = _mainService.UninstallService(out _, out errorData);
                 });
             }
             if (_backgroundResult)
@@ -925,7 +923,6 @@ namespace RalneRo
                 return;
             }
 
-            int exitCode = 0;
             string errorData = string.Empty;
 
             using (var waiting = new Waiting($"Starting Service: {_mainService.CurrentSettings.DirectoryName}"))
@@ -933,7 +930,7 @@ namespace RalneRo
                 waiting.Run(token =>
                 {
                     UpdateProposedSettings();
-                    _backgroundResult = _mainService.StartService(out exitCode, out errorData);
+                    _backgroundResult = _mainService.StartService(out _, out errorData);
                 });
             }
 
@@ -961,7 +958,6 @@ namespace RalneRo
                 return;
             }
 
-            int exitCode = 0;
             string errorData = string.Empty;
 
             using (var waiting = new Waiting($"Stopping Service: {_mainService.CurrentSettings.DirectoryName}"))
@@ -969,7 +965,7 @@ namespace RalneRo
                 waiting.Run(token =>
                 {
                     UpdateProposedSettings();
-                    _backgroundResult = _mainService.StopService(out exitCode, out errorData);
+                    _backgroundResult = _mainService.StopService(out _, out errorData);
                 });
             }
 
@@ -999,7 +995,7 @@ namespace RalneRo
             // The test runs against the values on screen, not the saved ones.
             UpdateProposedSettings();
 
-            using (var waiting = new Waiting($"Testing Configuration"))
+            using (var waiting = new Waiting("Testing Configuration"))
             {
                 waiting.Run(token =>
                 {
@@ -1123,7 +1119,7 @@ namespace RalneRo
                 (_mainService.ServiceCodeList.Count() == 1 &&
                  _mainService.ServiceCodeList[0].Key == string.Empty))
             {
-                using (var waiting = new Waiting($"Retrieving Services"))
+                using (var waiting = new Waiting("Retrieving Services"))
                 {
                     waiting.Run(token =>
                     {
@@ -1313,7 +1309,7 @@ namespace RalneRo
 
             if (!alreadyTested)
             {
-                using (var waiting = new Waiting($"Testing Configuration"))
+                using (var waiting = new Waiting("Testing Configuration"))
                 {
                     waiting.Run(token =>
                     {
